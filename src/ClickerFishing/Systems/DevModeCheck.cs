@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace ClickerFishing.Systems
+{
+    public class DevModeCheck : MonoBehaviour
+    {
+        private void Awake()
+        {
+        }
+    }
+}
