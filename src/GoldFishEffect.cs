@@ -14,7 +14,7 @@ public class GoldFishEffect : MonoBehaviour
     public ParticleSystem rootParticleSystem;
     Sequence seq;
 
-    public void Play(Transform target, float duration, float fadeDuration, bool emitParticles)
+    public void Play(Transform target, float duration, float fadeDuration, bool emitParticles = true)
     {
         if (rootParticleSystem != null)
             rootParticleSystem.gameObject.SetActive(emitParticles);

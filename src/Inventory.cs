@@ -44,12 +44,12 @@ public class Inventory : MonoBehaviour
     }
 
     /// <summary>
-    /// Opens only once the tutorial has reached CollectingResources or the saved tutorial state is
+    /// Opens only once the tutorial has reached PurchaseHook or the saved tutorial state is
     /// Finished; otherwise the call does nothing.
     /// </summary>
     public void Open()
     {
-        if (Globals.Instance.GameManager.TutorialManager.currentStateType >= TutorialManager.TutorialStateType.CollectingResources ||
+        if (Globals.Instance.GameManager.TutorialManager.currentStateType >= TutorialManager.TutorialStateType.PurchaseHook ||
             Global.Instance.CurrentGameData.tutorialState == TutorialManager.TutorialStateType.Finished)
         {
             gameObject.SetActive(true);

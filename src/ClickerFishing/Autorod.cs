@@ -1,7 +1,6 @@
 using UnityEngine;
 using ClickerFishing.UI;
 using ClickerFishing.Systems;
-using ClickerFishing.Extentions;
 using ClickerFishing.Data;
 using System;
 

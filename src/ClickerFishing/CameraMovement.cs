@@ -1,5 +1,4 @@
 using ClickerFishing.Audio;
-using ClickerFishing.Customization;
 using ClickerFishing.Shop;
 using ClickerFishing.Systems;
 using ClickerFishing.UI;

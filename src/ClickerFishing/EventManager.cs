@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 using ClickerFishing.Systems;
 using ClickerFishing.Shop;
-using ClickerFishing.Systems.Characters;
 using ClickerFishing.UI;
+using ClickerFishing.Tutorial;
 
 namespace ClickerFishing
 {
@@ -201,8 +201,8 @@ namespace ClickerFishing
 
         private TappingEventType GetNextEventType()
         {
-            // Before the tutorial reaches STATE_PLAY the tap event is always a rainbow.
-            if(Global.Instance.CurrentGameData.tutorialState < TutorialManager.TutorialState.STATE_PLAY)
+            // Until the tutorial has passed its rainbow steps the tap event is always a rainbow.
+            if(Global.Instance.CurrentGameData.tutorialState < TutorialManager.TutorialStateType.ShowRainButton)
             {
                 return TappingEventType.Rainbow;
             }

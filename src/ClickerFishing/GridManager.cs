@@ -5,7 +5,6 @@ using ClickerFishing.Audio;
 using ClickerFishing.Data;
 using ClickerFishing.Shop;
 using ClickerFishing.Systems;
-using ClickerFishing.Systems.FrameworkBindings;
 using ClickerFishing.Tutorial;
 using ClickerFishing.UI;
 using UnityEngine;

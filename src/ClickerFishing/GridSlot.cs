@@ -142,9 +142,9 @@ namespace ClickerFishing
 
         public void UpdateVisuals()
         {
-            // Rock and None tiles draw no water or object, so both renderers are cleared in the
+            // Rock and Null tiles draw no water or object, so both renderers are cleared in the
             // else branch below.
-            if (type != GridManager.SlotType.Rock && type != GridManager.SlotType.None)
+            if (type != GridManager.SlotType.Rock && type != GridManager.SlotType.Null)
             {
                 waterSpriteRenderer.sprite = _gridManager.shallowWaterSprite;
 
@@ -773,7 +773,7 @@ namespace ClickerFishing
                 return;
             }
 
-            if (type != GridManager.SlotType.None && type != GridManager.SlotType.Rock)
+            if (type != GridManager.SlotType.Null && type != GridManager.SlotType.Rock)
             {
                 GridSlotPressed();
 

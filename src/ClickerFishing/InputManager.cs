@@ -194,7 +194,7 @@ namespace ClickerFishing
                         
                         // None and Rock tiles act like empty space: they deselect instead of
                         // selecting.
-                        if (slotHit.type != GridManager.SlotType.None && slotHit.type != GridManager.SlotType.Rock)
+                        if (slotHit.type != GridManager.SlotType.Null && slotHit.type != GridManager.SlotType.Rock)
                         {
                             slotHit.GridSlotPressed();
                             if(slotHit.type == GridManager.SlotType.ShallowWater || slotHit.type == GridManager.SlotType.DeepWater)
@@ -476,7 +476,7 @@ namespace ClickerFishing
                         {
                             slotHit = hit.transform.GetComponent<GridSlot>();
 
-                            if (slotHit.type != GridManager.SlotType.None && slotHit.type != GridManager.SlotType.Rock)
+                            if (slotHit.type != GridManager.SlotType.Null && slotHit.type != GridManager.SlotType.Rock)
                             {
                                 slotHit.GridSlotPressed();
                                 if (slotHit.type == GridManager.SlotType.ShallowWater || slotHit.type == GridManager.SlotType.DeepWater)

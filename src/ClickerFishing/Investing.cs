@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ClickerFishing.Systems;
 using ClickerFishing.UI;
-using ClickerFishing.UI.Panels;
 using UnityEngine;
 using UnityEngine.Serialization;
 

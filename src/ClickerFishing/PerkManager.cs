@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using ClickerFishing.UI;
-using ClickerFishing.Exceptions;
-using ClickerFishing.Extentions;
 using ClickerFishing.Data;
 using ClickerFishing.Systems;
 using Debug = UnityEngine.Debug;

@@ -1,7 +1,5 @@
 using ClickerFishing.Audio;
 using ClickerFishing.Data;
-using ClickerFishing.Exceptions;
-using ClickerFishing.Extentions;
 using ClickerFishing.Systems;
 using System;
 using UnityEngine;

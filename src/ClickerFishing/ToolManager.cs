@@ -3,7 +3,6 @@ using UnityEngine;
 using ClickerFishing.Systems;
 using ClickerFishing.UI;
 using ClickerFishing.Data;
-using ClickerFishing.Event;
 
 namespace ClickerFishing
 {

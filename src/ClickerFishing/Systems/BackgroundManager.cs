@@ -1,4 +1,3 @@
-using ClickerFishing.Save;
 using System;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using ClickerFishing.Data;
-using ClickerFishing.Save;
 using ClickerFishing.Systems.SaveLoad;
 using ClickerFishing.Systems.States;
 using UnityEngine;

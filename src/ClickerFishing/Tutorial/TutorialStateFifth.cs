@@ -2,7 +2,7 @@ using ClickerFishing.Audio;
 using ClickerFishing.Systems;
 using ClickerFishing.UI;
 using UnityEngine;
-using static GridManager;
+using static ClickerFishing.GridManager;
 
 namespace ClickerFishing.Tutorial
 {

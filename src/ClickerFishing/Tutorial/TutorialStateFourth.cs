@@ -1,7 +1,6 @@
 using ClickerFishing.Systems;
 using ClickerFishing.UI;
 using UnityEngine;
-using static GridManager;
 
 namespace ClickerFishing.Tutorial
 {

@@ -1,4 +1,3 @@
-using ClickerFishing.Systems.Events;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -6,6 +6,7 @@ using DG.Tweening;
 
 using ClickerFishing.Systems;
 using ClickerFishing.Audio;
+using ClickerFishing.Shop;
 
 namespace ClickerFishing.UI
 {

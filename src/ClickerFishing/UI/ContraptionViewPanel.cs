@@ -1,4 +1,3 @@
-using ClickerFishing.Crafting;
 using ClickerFishing.Systems;
 using TMPro;
 using UnityEngine;

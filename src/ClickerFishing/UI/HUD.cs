@@ -3,8 +3,6 @@ using TMPro;
 using DG.Tweening;
 using ClickerFishing.Systems;
 using ClickerFishing.Audio;
-using ClickerFishing.JSON;
-using ClickerFishing.ViewSettings;
 
 namespace ClickerFishing.UI
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using ClickerFishing.Audio;
-using ClickerFishing.Performance;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

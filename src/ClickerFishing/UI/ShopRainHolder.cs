@@ -1,5 +1,4 @@
 using System;
-using ClickerFishing.Performance;
 using ClickerFishing.Shop;
 using ClickerFishing.Systems;
 using TMPro;

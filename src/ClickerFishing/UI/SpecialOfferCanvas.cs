@@ -5,6 +5,8 @@ namespace ClickerFishing.UI
     using DG.Tweening;
     using ClickerFishing.Systems;
     using ClickerFishing.Shop;
+    using ClickerFishing.Tutorial;
+    using Shop = ClickerFishing.Shop;
     using System.Collections.Generic;
 
     /// <summary>
@@ -67,10 +69,10 @@ namespace ClickerFishing.UI
                 yield return null;
             }
 
-            // This relies on StateType ordering. Offers appear only after the SWIPE_MOVE step or
+            // This relies on TutorialStateType ordering. Offers appear only after the MoveToMain3 step or
             // once the tutorial is complete.
-            if (Globals.Instance.GameManager.TutorialManager.currentStateType == TutorialManager.StateType.Complete
-                || Globals.Instance.GameManager.TutorialManager.currentStateType > TutorialManager.StateType.SWIPE_MOVE)
+            if (Globals.Instance.GameManager.TutorialManager.currentStateType == TutorialManager.TutorialStateType.Finished
+                || Globals.Instance.GameManager.TutorialManager.currentStateType > TutorialManager.TutorialStateType.MoveToMain3)
             {
                 UIManager.Instance.offerPopup.ChangeOffer();
             }

@@ -5,7 +5,6 @@ using UnityEngine;
 using ClickerFishing.Shop;
 using UnityEngine.UI;
 using ClickerFishing.Systems;
-using ClickerFishing.Systems.Perks;
 
 namespace ClickerFishing.UI
 {

@@ -1,0 +1,7 @@
+namespace ClickerFishing.UI
+{
+    public interface IButton
+    {
+        void OnButtonPressed();
+    }
+}

@@ -1,0 +1,54 @@
+// Stand-in for the localization plugin (global namespace): strings per language from <resources root>/Languages/<CODE>.json,
+// a flat JSON object {"key": "text"}; a key without text is returned as it is.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using UnityEngine;
+
+public enum LanguageCode
+{
+    EN,
+    FI
+}
+
+public interface OnLanguageChange
+{
+    void OnLanguageChange();
+}
+
+public static class Language
+{
+    static LanguageCode current;
+    static Dictionary<string, string> strings;
+
+    public static string Get(string key)
+    {
+        if (strings == null)
+        {
+            Load(current);
+        }
+        return strings.TryGetValue(key, out string text) ? text : key;
+    }
+
+    public static string GetWithParams(string key, params object[] args) => string.Format(Get(key), args);
+
+    public static LanguageCode CurrentLanguage() => current;
+
+    // Loads the other language, then tells every live component that listens for language changes.
+    public static void SwitchLanguage(LanguageCode code)
+    {
+        Load(code);
+        foreach (MonoBehaviour b in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+        {
+            (b as OnLanguageChange)?.OnLanguageChange();
+        }
+    }
+
+    static void Load(LanguageCode code)
+    {
+        current = code;
+        string path = Path.Combine(AppContext.BaseDirectory, "Resources", "Languages", code + ".json");
+        strings = File.Exists(path) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
+    }
+}
