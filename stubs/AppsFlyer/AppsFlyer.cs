@@ -6,6 +6,8 @@ public static class AppsFlyer
 {
     public static readonly List<(string name, Dictionary<string, string> values)> Events = new List<(string, Dictionary<string, string>)>();
 
+    static AppsFlyer() => Engine.Resetting += Events.Clear;
+
     public static void setAppsFlyerKey(string key)
     {
     }

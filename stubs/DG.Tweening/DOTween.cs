@@ -12,10 +12,10 @@ namespace DG.Tweening.Core
 
     public sealed class TweenerCore<T1, T2, TPlugOptions> : Tweener where TPlugOptions : struct
     {
-        public DOGetter<T1> getter;
-        public DOSetter<T1> setter;
-        public T1 startValue;
-        public T2 endValue;
+        internal DOGetter<T1> getter;
+        internal DOSetter<T1> setter;
+        internal T1 startValue;
+        internal T2 endValue;
         internal Func<T1, T2, float, T1> lerp;
 
         internal override void Begin() => startValue = getter();
@@ -53,11 +53,11 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
+    // The eases the game names; all of them run linear here.
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InQuart, OutQuart,
-        InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo, InCirc, OutCirc, InOutCirc, InElastic, OutElastic,
-        InOutElastic, InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce, Flash, InFlash, OutFlash, InOutFlash
+        Unset, Linear, InQuad, OutQuad, InOutQuad, InQuint, OutSine, InElastic, OutElastic, InOutElastic, InBack, OutBack,
+        OutBounce, InFlash, OutFlash, InOutFlash
     }
 
     public enum LoopType
@@ -217,6 +217,8 @@ namespace DG.Tweening
         internal static readonly List<Tween> tweens = new List<Tween>();
         internal static bool muted;
 
+        static DOTween() => Engine.Resetting += () => KillAll();
+
         // Runs all playing tweens one frame on; hooked to the engine's frame loop when a tween is made.
         static void Tick(float deltaTime, float unscaledDeltaTime)
         {
@@ -257,7 +259,7 @@ namespace DG.Tweening
 
         public static TweenerCore<float, float, Plugins.Options.FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            return Make<float, float, Plugins.Options.FloatOptions>(null, getter, setter, endValue, duration, (a, b, t) => a + (b - a) * t);
+            return Make<float, float, Plugins.Options.FloatOptions>(null, getter, setter, endValue, duration, ShortcutExtensions.F);
         }
 
         public static TweenerCore<Color, Color, Plugins.Options.ColorOptions> To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)

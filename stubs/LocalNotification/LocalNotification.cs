@@ -14,6 +14,8 @@ public static class LocalNotification
     // Scheduled notifications by id; a second send with the same id replaces the first.
     public static readonly Dictionary<int, (long delay, string title, string message)> Scheduled = new Dictionary<int, (long, string, string)>();
 
+    static LocalNotification() => Engine.Resetting += Scheduled.Clear;
+
     public static void SendNotification(int id, long delay, string title, string message, Color32 bgColor, bool sound = true, string soundName = null, bool vibrate = true, bool lights = true, string bigIcon = "", NotificationExecuteMode executeMode = NotificationExecuteMode.Inexact)
     {
         Scheduled[id] = (delay, title, message);

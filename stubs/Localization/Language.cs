@@ -1,6 +1,5 @@
-// Stand-in for the localization plugin (global namespace): strings per language from <resources root>/Languages/<CODE>.json,
+// Stand-in for the localization plugin (global namespace): strings per language from <Resources.Root>/Languages/<CODE>.json,
 // a flat JSON object {"key": "text"}; a key without text is returned as it is.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -21,6 +20,9 @@ public static class Language
 {
     static LanguageCode current;
     static Dictionary<string, string> strings;
+
+    // A new game (Engine.Reset) starts again in the default language.
+    static Language() => Engine.Resetting += () => (current, strings) = (LanguageCode.EN, null);
 
     public static string Get(string key)
     {
@@ -48,7 +50,7 @@ public static class Language
     static void Load(LanguageCode code)
     {
         current = code;
-        string path = Path.Combine(AppContext.BaseDirectory, "Resources", "Languages", code + ".json");
+        string path = Path.Combine(Resources.Root, "Languages", code + ".json");
         strings = File.Exists(path) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
     }
 }

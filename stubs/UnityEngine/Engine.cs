@@ -211,7 +211,7 @@ namespace UnityEngine
                 m = m.StartsWith("<") && m.IndexOf('>') > 1 ? m.Substring(1, m.IndexOf('>') - 1) : m;
                 at = $"{t.FullName}.{m}" + (frame.GetFileName() != null ? $" ({System.IO.Path.GetFileName(frame.GetFileName())}:{frame.GetFileLineNumber()})" : "");
             }
-            Debug.Write("exception", $"{e.GetType().Name}: {e.Message} at {at}");
+            Debug.Write("exception", $"{e.GetType().Name}: {e.Message} at {at}" + (Environment.GetEnvironmentVariable("CF_TRACE") != null ? "\n" + e : ""));
         }
 
         static bool IsGame(Type t)

@@ -1,7 +1,6 @@
 // Stand-in for Unity's uGUI event system (UnityEngine.EventSystems): pointer handler interfaces, pointer event data, and the
-// EventSystem that hands the host's pointer gestures to the UI object it names, bubbling up the parents as Unity does.
+// EventSystem that hands the host's pointer events to the UI object it names, bubbling up the parents as Unity does.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
@@ -55,74 +54,45 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : MonoBehaviour
     {
-        static GameObject pressed;
-        static GameObject dragged;
-
-        // The object under the pointer and the pointer's screen position while the host's gesture lasts (cleared on Up).
+        // The object under the pointer and the pointer's screen position while the host's gesture lasts: set by Down,
+        // moved by the drag calls, cleared by Up.
         public static GameObject PointerTarget { get; set; }
         public static Vector2 PointerPosition { get; set; }
 
-        // Press, release and click: the release goes to the pressed object, and the click follows when the pointer is
-        // released over the same click handler without a drag in between.
+        // Each call hands one pointer event to target's handlers of its kind, or to the nearest parent's (as Unity's bubbling).
         public static void Down(GameObject target, Vector2 screenPosition)
         {
             Point(target, screenPosition);
-            dragged = null;
-            GameObject handler = Send<IPointerDownHandler>(target, screenPosition, (h, e) => h.OnPointerDown(e));
-            pressed = handler ?? Handler<IPointerClickHandler>(target);
+            Send<IPointerDownHandler>(target, screenPosition, (h, e) => h.OnPointerDown(e));
         }
 
         public static void Up(GameObject target, Vector2 screenPosition)
         {
-            Point(target, screenPosition);
-            GameObject wasPressed = pressed;
-            pressed = null;
-            Send<IPointerUpHandler>(wasPressed, screenPosition, (h, e) => h.OnPointerUp(e));
-            GameObject clicked = Handler<IPointerClickHandler>(target);
-            if (clicked != null && clicked == wasPressed && dragged == null)
-            {
-                Send<IPointerClickHandler>(clicked, screenPosition, (h, e) => h.OnPointerClick(e));
-            }
-            dragged = null;
-            PointerTarget = null;
+            Send<IPointerUpHandler>(target, screenPosition, (h, e) => h.OnPointerUp(e));
+            Point(null, screenPosition);
         }
 
         public static void Click(GameObject target, Vector2 screenPosition)
         {
-            Down(target, screenPosition);
-            Up(target, screenPosition);
+            Send<IPointerClickHandler>(target, screenPosition, (h, e) => h.OnPointerClick(e));
         }
 
-        // Drags: BeginDrag picks the drag handler under the target; Drag and EndDrag go to it wherever the pointer is.
         public static void BeginDrag(GameObject target, Vector2 screenPosition)
         {
             Point(target, screenPosition);
-            dragged = Send<IBeginDragHandler>(target, screenPosition, (h, e) => h.OnBeginDrag(e)) ?? Handler<IDragHandler>(target);
+            Send<IBeginDragHandler>(target, screenPosition, (h, e) => h.OnBeginDrag(e));
         }
 
         public static void Drag(GameObject target, Vector2 screenPosition)
         {
             Point(target, screenPosition);
-            Send<IDragHandler>(dragged, screenPosition, (h, e) => h.OnDrag(e));
+            Send<IDragHandler>(target, screenPosition, (h, e) => h.OnDrag(e));
         }
 
         public static void EndDrag(GameObject target, Vector2 screenPosition)
         {
             Point(target, screenPosition);
-            Send<IEndDragHandler>(dragged, screenPosition, (h, e) => h.OnEndDrag(e));
-        }
-
-        // The first object from target up its parents with an active, enabled handler of type T.
-        static GameObject Handler<T>(GameObject target)
-        {
-            for (Transform t = target == null ? null : target.transform; t != null; t = t.parent)
-            {
-                if (t.gameObject.activeInHierarchy && Array.Exists(t.GetComponents<T>(), h => !(h is Behaviour b) || b.isActiveAndEnabled))
-                {
-                    return t.gameObject;
-                }
-            }
-            return null;
+            Send<IEndDragHandler>(target, screenPosition, (h, e) => h.OnEndDrag(e));
         }
 
         static void Point(GameObject target, Vector2 screenPosition)
@@ -131,21 +101,30 @@ namespace UnityEngine.EventSystems
             PointerPosition = screenPosition;
         }
 
-        static GameObject Send<T>(GameObject target, Vector2 screenPosition, Action<T, PointerEventData> call)
+        // Calls every active, enabled handler of type T on the first object from target up its parents that has one.
+        static void Send<T>(GameObject target, Vector2 screenPosition, Action<T, PointerEventData> call)
         {
-            GameObject go = Handler<T>(target);
-            if (go != null)
+            var data = new PointerEventData(null) { position = screenPosition };
+            for (Transform t = target == null ? null : target.transform; t != null; t = t.parent)
             {
-                var data = new PointerEventData(null) { position = screenPosition };
-                foreach (T h in go.GetComponents<T>())
+                T[] handlers = Array.FindAll(t.GetComponents<T>(), h => h is Behaviour b ? b.isActiveAndEnabled : t.gameObject.activeInHierarchy);
+                if (handlers.Length > 0)
                 {
-                    if (!(h is Behaviour b) || b.isActiveAndEnabled)
+                    foreach (T h in handlers)
                     {
-                        call(h, data);
+                        // As in Unity, a handler's exception is logged and the input goes on.
+                        try
+                        {
+                            call(h, data);
+                        }
+                        catch (Exception e)
+                        {
+                            Engine.LogException(e);
+                        }
                     }
+                    return;
                 }
             }
-            return go;
         }
     }
 }

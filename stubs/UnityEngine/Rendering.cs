@@ -23,7 +23,7 @@ namespace UnityEngine
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
 
-        public static Camera main => (Camera)Object.FindObjectsOfType(typeof(Camera)).FirstOrDefault(c => ((Camera)c).live && ((Camera)c).CompareTag("MainCamera"));
+        public static Camera main => (Camera)Object.FindObjectsOfType(typeof(Camera)).FirstOrDefault(c => ((Camera)c).enabled && ((Camera)c).CompareTag("MainCamera"));
 
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {

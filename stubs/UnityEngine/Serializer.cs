@@ -60,7 +60,7 @@ namespace UnityEngine
             }
             if (t.IsArray)
             {
-                return Array.CreateInstance(t.GetElementType(), 0);
+                return t.GetArrayRank() == 1 ? Array.CreateInstance(t.GetElementType(), 0) : null;
             }
             return IsList(t) || (IsSerializable(t) && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)) ? New(t) : null;
         }
