@@ -6,6 +6,7 @@ using System.Linq;
 using ClickerFishing;
 using ClickerFishing.Systems;
 using ClickerFishing.Systems.States;
+using ClickerFishing.Tutorial;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -40,11 +41,27 @@ namespace Host
             splash.transform.SetParent(states.transform);
             splash.AddComponent<GameStateSplashScreen>();
             global.SetActive(true);
+            // Prints each tutorial step as it starts.
+            TutorialManager tutorial = null;
+            var shown = TutorialManager.TutorialStateType.Null;
+            Engine.Ticked += (deltaTime, unscaledDeltaTime) =>
+            {
+                tutorial = tutorial != null ? tutorial : UnityEngine.Object.FindObjectOfType<TutorialManager>();
+                if (tutorial != null && tutorial.currentStateType != shown)
+                {
+                    output.WriteLine("[tutorial] " + (shown = tutorial.currentStateType));
+                }
+            };
             for (int i = 0; i < 100 && UnityEngine.Object.FindObjectOfType<Globals>() == null; i++)
             {
                 Engine.Step(FrameTime);
             }
             Engine.Step(FrameTime);
+            // The lake's tiles are named by their place, so that commands can name one: GridSlot[column,row].
+            foreach (GridSlot slot in UnityEngine.Object.FindObjectsOfType<GridSlot>())
+            {
+                slot.name = $"GridSlot[{slot.xIndex},{slot.yIndex}]";
+            }
         }
 
         // Runs one command line; false once the game has quit.
@@ -66,7 +83,7 @@ namespace Host
                     Press(UnityEngine.Object.FindObjectsOfType<TapArea>().First(t => t.type == TapArea.AreaType.Main).gameObject);
                     break;
                 case "press":
-                    Press(Find(arg));
+                    Press(Find(line.Trim().Substring(6).Trim()));
                     break;
                 case "drag":
                     Drag(Find(arg), Find(words[2]));

@@ -245,21 +245,25 @@ namespace ClickerFishing
                 if (doubleIncomeTimer > 0)
                 {
                     doubleIncomeTimer = Mathf.Max(doubleIncomeTimer - amount, 0);
+                    Global.Instance.CurrentGameData.eventData.doubleIncomeTimer = doubleIncomeTimer;
                 }
 
                 if (doubleRareFishChanceTimer > 0)
                 {
                     doubleRareFishChanceTimer = Mathf.Max(doubleRareFishChanceTimer - amount, 0);
+                    Global.Instance.CurrentGameData.eventData.doubleRareFishChanceTimer = doubleRareFishChanceTimer;
                 }
 
                 if (doubleBaitChanceTimer > 0)
                 {
                     doubleBaitChanceTimer = Mathf.Max(doubleBaitChanceTimer - amount, 0);
+                    Global.Instance.CurrentGameData.eventData.doubleBaitChanceTimer = doubleBaitChanceTimer;
                 }
 
                 if (doubleGoldFishChanceTimer > 0)
                 {
                     doubleGoldFishChanceTimer = Mathf.Max(doubleGoldFishChanceTimer - amount, 0);
+                    Global.Instance.CurrentGameData.eventData.doubleGoldFishChanceTimer = doubleGoldFishChanceTimer;
                 }
             }
         }

@@ -266,7 +266,8 @@ namespace ClickerFishing
 
         /// <summary>
         /// Only a gold tile that is set to clear counts down; the remaining time is copied into the
-        /// save data every frame so progress persists.
+        /// save data and the grid manager every frame so progress persists and time skips and
+        /// notifications read the time left.
         /// </summary>
         private void Update()
         {
@@ -278,6 +279,7 @@ namespace ClickerFishing
                     _gridManager.UpdateGraphicTimer(goldSlotTimer);
 
                     Global.Instance.CurrentGameData.lakeData.goldSlotTimer = goldSlotTimer;
+                    _gridManager.GoldSlotTimer = goldSlotTimer;
 
                     // Once at zero the tile waits as ready to break; clearing it is left to other
                     // code.

@@ -47,6 +47,8 @@ namespace ClickerFishing
             currentValue = Systems.Global.Instance.CurrentGameData.investingData.highRiskCurrentValue;
             maxMultiplier = Systems.Global.Instance.CurrentGameData.investingData.highRiskMaxMultiplier;
             currentMultiplier = Systems.Global.Instance.CurrentGameData.investingData.highRiskCurrentMultiplier;
+            // The walk goes on from the saved offset.
+            multiplierValue = currentMultiplier - 1;
             // For a max multiplier of 6 the small, medium and big ranges are 2, 3 and 6.
             smallChangeRange = maxMultiplier / 3;
             mediumChangeRange = maxMultiplier / 2;

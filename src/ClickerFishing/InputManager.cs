@@ -577,6 +577,7 @@ namespace ClickerFishing
 
         public void TriggerDeselect()
         {
+            TileDeselectedEvent?.Invoke();
         }
 
         /// <summary>
@@ -611,8 +612,8 @@ namespace ClickerFishing
         }
 
         /// <summary>
-        /// Tapping empty lake closes every contraption window and clears the selection without
-        /// raising TileDeselectedEvent.
+        /// Tapping empty lake raises TileDeselectedEvent, closes every contraption window and clears
+        /// the selection.
         /// </summary>
         public void LakeViewTap()
         {

@@ -47,6 +47,8 @@ namespace ClickerFishing {
 			// normally sets them, is not called on load.
 			maxMultiplier = Global.Instance.CurrentGameData.investingData.lowRiskMaxMultiplier;
 			currentMultiplier = Global.Instance.CurrentGameData.investingData.lowRiskCurrentMultiplier;
+			// The walk goes on from the saved offset.
+			multiplierValue = currentMultiplier - 1;
 			
 			smallChangeRange = maxMultiplier / 3f;
 			mediumChangeRange = maxMultiplier / 2f;

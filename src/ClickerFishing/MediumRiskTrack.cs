@@ -47,6 +47,8 @@ namespace ClickerFishing {
 			// perk value used at construction.
 			maxMultiplier = Global.Instance.CurrentGameData.investingData.mediumRiskMaxMultiplier;
 			currentMultiplier = Global.Instance.CurrentGameData.investingData.mediumRiskCurrentMultiplier;
+			// The walk goes on from the saved offset.
+			multiplierValue = currentMultiplier - 1;
 
 			smallChangeRange = maxMultiplier / 3f;
 			mediumChangeRange = maxMultiplier / 2f;

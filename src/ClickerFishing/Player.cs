@@ -83,9 +83,6 @@ namespace ClickerFishing {
 		private void Update() {
 			if (_eventManager.currentActiveEvent != null)
 				return;
-			
-			// Reset every frame before the idle check, so the elapsed time there is always zero.
-			_lastTapTime = Time.time;
 
 			switch (_stateManager.CurrentState) {
 				case PlayerStateManager.StateType.Idle: {

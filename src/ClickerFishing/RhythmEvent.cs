@@ -78,6 +78,7 @@ namespace ClickerFishing
             Globals.Instance.InputManager.CurrentEvent = null;
             Globals.Instance.InputManager.CurrentEventType = EventManager.TappingEventType.Null;
             Globals.Instance.EventManager.TappingEventActive = false;
+            Globals.Instance.EventManager.currentActiveEventType = EventManager.TappingEventType.Null;
             Destroy(gameObject);
         }
 

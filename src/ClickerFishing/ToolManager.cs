@@ -56,7 +56,7 @@ namespace ClickerFishing
          {
             // The multipliers are added, not multiplied. Example: 10 FPS with idle 1,
             // Completionist 0.5 and the other two at 0 gives 10 * 1.5 = 15 fish per tick.
-            Globals.Instance.GameManager.AddFish(CombinedFPS * ((decimal)Globals.Instance.GameManager.CombinedIdleMultiplier + (decimal)Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.Completionist) + (decimal)Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.TimeMachine) + (decimal)Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.FishGauntlet)));
+            Globals.Instance.GameManager.AddFish(CombinedFPS * ((decimal)Globals.Instance.GameManager.CombinedIdleMultiplier + (decimal)Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.Completionist) + (decimal)Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.TimeMachine) + (decimal)Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.FishGauntlet)) * (Globals.Instance.GameManager.DoubleIncome ? 2 : 1));
             _eventTime = Time.time;
          }
       }

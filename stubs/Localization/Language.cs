@@ -30,7 +30,8 @@ public static class Language
         {
             Load(current);
         }
-        return strings.TryGetValue(key, out string text) ? text : key;
+        // A null key (a label with no key set) reads as an empty text rather than throwing.
+        return key == null ? string.Empty : strings.TryGetValue(key, out string text) ? text : key;
     }
 
     public static string GetWithParams(string key, params object[] args) => string.Format(Get(key), args);

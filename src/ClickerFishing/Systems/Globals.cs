@@ -133,6 +133,7 @@ namespace ClickerFishing.Systems
             _player.PerkManager.Initialize();
             _gridManager.Init();
             UIManager.Instance.Init();
+            _shopHelper.Init();
             _ascension.Init();
             _audioManager.Init();
         }

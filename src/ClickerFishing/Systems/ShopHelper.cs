@@ -26,6 +26,16 @@ namespace ClickerFishing.Systems
             UIManager.Instance.bundlePopup.Init();
         }
 
+        // Prices are due priceUpdateInterval seconds after the last refresh; the panels load them on their next open.
+        private void Update()
+        {
+            if (!WaitingForUpdate && !loadingPrices && Time.time - previousPriceUpdateTime >= priceUpdateInterval)
+            {
+                WaitingForUpdate = true;
+                UpdateRequiredEvent?.Invoke();
+            }
+        }
+
 
         public void RefreshPrices()
         {

@@ -13,8 +13,8 @@ namespace ClickerFishing.Tutorial
     {
         protected override void Start()
         {
-            state = TutorialManager.TutorialStateType.ShowRetireButton;
-            stateName = "ShowRetireButton";
+            state = TutorialManager.TutorialStateType.Retire;
+            stateName = "Retire";
             tutorialView = CameraMovement.View.Main;
 
             base.Start();

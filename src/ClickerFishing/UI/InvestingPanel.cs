@@ -53,8 +53,8 @@ namespace ClickerFishing.UI
         {
             _investing = Globals.Instance.Player.Investing;
             // Replaces whatever graph was assigned in the inspector with the first InvestingGraph
-            // found on this object or its children.
-            _graph = GetComponentInChildren<InvestingGraph>();
+            // found on this object or its children, inactive ones included (the panel is closed).
+            _graph = GetComponentInChildren<InvestingGraph>(true);
         }
 
         private void Awake()

@@ -102,7 +102,7 @@ namespace ClickerFishing.UI
         {
             timeSkipEffect.PlayEffect(duration);
             // Input is locked for the effect's duration so taps are not taken while it plays.
-            Systems.Globals.Instance.InputManager.InputLockTimer(duration);
+            Systems.Globals.Instance.InputManager.StartCoroutine(Systems.Globals.Instance.InputManager.InputLockTimer(duration));
         }
 
         public void ResetAdsWatched(bool forceReset=false)

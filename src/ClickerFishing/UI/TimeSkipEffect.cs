@@ -21,7 +21,7 @@ namespace ClickerFishing.UI
             gameObject.SetActive(true);
 
             // Input stays locked one second longer than the visual effect.
-            Globals.Instance.InputManager.InputLockTimer(duration + 1f);
+            Globals.Instance.InputManager.StartCoroutine(Globals.Instance.InputManager.InputLockTimer(duration + 1f));
 
             AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
             source.gameObject.SetActive(true);

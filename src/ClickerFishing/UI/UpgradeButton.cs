@@ -118,7 +118,7 @@ namespace ClickerFishing.UI
                 {
                     unlockRequirementText.text = Language.GetWithParams("Perk_Water_Tiles", _perk.waterRequirement - waterSlots);
                 }
-                else if (_perk.waterRequirement - Globals.Instance.GridManager.waterSlots == 1)
+                else if (_perk.waterRequirement - waterSlots == 1)
                 {
                     unlockRequirementText.text = Language.GetWithParams("Perk_Water_Tile", _perk.waterRequirement - waterSlots);
                 }

@@ -1,0 +1,358 @@
+using System.Linq;
+using ClickerFishing;
+using ClickerFishing.Shop;
+using ClickerFishing.Systems;
+using ClickerFishing.UI;
+using Host;
+using TMPro;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Xunit;
+using PerkType = ClickerFishing.PerkBase.PerkType;
+
+// Issue 6: perks, moving lakes, the world map, ascension and investing, played through the host.
+public class ProgressTests
+{
+    static GameManager Gm => Globals.Instance.GameManager;
+    static GridManager Grid => Globals.Instance.GridManager;
+    static decimal Fish => decimal.Round(Gm.GetFishCollected());
+    static PerkBase Perk(PerkType type) => Globals.Instance.Player.PerkManager.GetPlayerPerkByType(type);
+    static string Text(string path) => Game.Find(path).GetComponent<TMP_Text>().text;
+
+    // Fish given at once stand for many taps.
+    static void GiveFish(Game game, decimal fish)
+    {
+        Gm.AddFish(fish);
+        game.Execute("wait 1");
+    }
+
+    static Game PerkView()
+    {
+        Game game = Start.NewGame();
+        game.Execute("press Main Camera/perkButton");
+        game.Execute("wait 6");
+        return game;
+    }
+
+    // A land tile cleared by the grid's own purchase (the lake view's job), its price given as fish.
+    static void ClearTile()
+    {
+        GridSlot land = Grid.slots.Cast<GridSlot>().First(s => s.type == GridManager.SlotType.Land);
+        Gm.AddFish(Grid.NewWaterSlotPrice);
+        Engine.Run(1);
+        Grid.PurchaseNewWaterSlot(land);
+    }
+
+    // The lake's water count before the tile set directly, as on a later lake.
+    static void ClearTileWithWaterBefore(int water)
+    {
+        Grid.waterSlots = water;
+        ClearTile();
+    }
+
+    [Fact]
+    public void BuyingTheAutorodPaysRaisesLevelAndPriceAndStartsAutomaticTaps()
+    {
+        Game game = PerkView();
+        GiveFish(game, 200);
+
+        game.Execute("press upgradeButtons[0]/_purchaseButton");
+
+        Assert.Equal(1, Perk(PerkType.Autorod).CurrentLevel);
+        Assert.Equal(150m, Fish);
+        Assert.EndsWith(">75", Text("upgradeButtons[0]/priceText"));
+        Assert.EndsWith(">1", Text("upgradeButtons[0]/levelText"));
+        Assert.Single(Globals.Instance.Player.Autorods);
+        game.Execute("wait 10");
+        Assert.True(Fish >= 151m);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void APerkStopsAtLevelTwentyAndHidesItsPurchaseButton()
+    {
+        Game game = PerkView();
+        GiveFish(game, 1000000);
+
+        for (int i = 0; i < 20; i++)
+        {
+            game.Execute("press upgradeButtons[0]/_purchaseButton");
+        }
+        decimal fish = Gm.GetFishCollected();
+        Globals.Instance.Player.PerkManager.UpgradePerk(Perk(PerkType.Autorod));
+
+        Assert.Equal(20, Perk(PerkType.Autorod).CurrentLevel);
+        Assert.Equal(fish, Gm.GetFishCollected());
+        Assert.False(UIManager.Instance.upgradePanel.upgradeButtons[0]._purchaseButton.gameObject.activeSelf);
+        Assert.EndsWith(">MAX", Text("upgradeButtons[0]/levelText"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ALockedPerkUnlocksWhenTheLakeHasItsWaterTilesAndThenSells()
+    {
+        Game game = PerkView();
+        var worms = UIManager.Instance.upgradePanel.upgradeButtons[1];
+        Assert.True(worms.Locked);
+        Assert.True(worms.perkLockedOverlay.activeSelf);
+
+        ClearTileWithWaterBefore(0);
+        GiveFish(game, 150);
+        game.Execute("press upgradeButtons[1]/_purchaseButton");
+
+        Assert.False(worms.Locked);
+        Assert.False(worms.perkLockedOverlay.activeSelf);
+        Assert.Equal(1, Perk(PerkType.WigglierWorms).CurrentLevel);
+        Assert.Equal(1.25f, Perk(PerkType.WigglierWorms).GetEffect());
+        Assert.Equal(0m, Fish);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void UnlockingEarlyCostsFiveGoldFishATileElseOpensTheBowlOrTheShop()
+    {
+        Game game = PerkView();
+        Assert.Equal("Clear 3 more water tiles to unlock", Text("upgradeButtons[2]/perkLockedOverlay/unlockRequirementText"));
+
+        game.Execute("press upgradeButtons[2]/unlockButton");
+        Assert.True(UIManager.Instance.hud.bowl.gameObject.activeSelf); // the bowl holds 22 gold fish
+        Shop.GoldFishInBowl = 0;
+        game.Execute("press upgradeButtons[2]/unlockButton");
+        Assert.True(UIManager.Instance.shopPopup.gameObject.activeSelf);
+        UIManager.Instance.shopPopup.Close(); // an open shop stays open for the next game in this process (Shop.isShopOpen)
+        Assert.True(UIManager.Instance.upgradePanel.upgradeButtons[2].Locked);
+
+        Gm.GoldFish = 20; // gold fish bought
+        game.Execute("press upgradeButtons[2]/unlockButton");
+
+        Assert.Equal(5, Gm.GoldFish);
+        Assert.False(UIManager.Instance.upgradePanel.upgradeButtons[2].Locked);
+        Assert.Equal(1, Perk(PerkType.RainHat).CurrentLevel);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AFinvestingPerkUnlocksItsTrackAndTheInvestingButton()
+    {
+        Game game = PerkView();
+        Assert.False(UIManager.Instance.mainPanel.investingButton.gameObject.activeSelf);
+        ClearTileWithWaterBefore(26);
+        GiveFish(game, Perk(PerkType.LowRiskFinvesting).CurrentCost);
+
+        game.Execute("press upgradeButtons[21]/_purchaseButton");
+
+        Assert.Equal(1, Perk(PerkType.LowRiskFinvesting).CurrentLevel);
+        Assert.True(Globals.Instance.Player.Investing.lowRiskUnlocked);
+        Assert.False(Globals.Instance.Player.Investing.mediumRiskUnlocked);
+        Assert.True(UIManager.Instance.mainPanel.investingButton.gameObject.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AMultiplierPerkRaisesTheFishPerTap()
+    {
+        Game game = PerkView();
+        ClearTileWithWaterBefore(31);
+        GiveFish(game, Perk(PerkType.TouchTapping).CurrentCost);
+
+        game.Execute("press upgradeButtons[31]/_purchaseButton");
+        game.Execute("wait 1");
+
+        Assert.Equal(1, Perk(PerkType.TouchTapping).CurrentLevel);
+        Assert.Equal(1.1m, decimal.Round(Gm.FishPerTap, 3));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheLakeButtonMovesToTheNextLakeOnlyWhenNoTileIsRequired()
+    {
+        Game game = Start.NewGame();
+        GiveFish(game, 500);
+        game.Execute("press mainPanel/lakeButton");
+        Assert.True(UIManager.Instance.hud.lakeConfirmation.lockedOverlay.gameObject.activeSelf);
+        game.Execute("press lakeConfirmationPopup/moveButton");
+        game.Execute("wait 2");
+        Assert.Equal(1, Grid.currentLake);
+        game.Execute("press lakeConfirmationPopup/Close");
+
+        for (int i = 0; i < 4; i++)
+        {
+            ClearTile();
+        }
+        game.Execute("press mainPanel/lakeButton");
+        Assert.False(UIManager.Instance.hud.lakeConfirmation.lockedOverlay.gameObject.activeSelf);
+        Assert.Equal("x1", Text("multiplierTextOpen"));
+        game.Execute("press lakeConfirmationPopup/moveButton");
+        game.Execute("wait 5");
+
+        Assert.Equal(2, Grid.currentLake);
+        Assert.Equal(2, Global.Instance.CurrentGameData.lake);
+        Assert.Equal(0m, Fish);
+        Assert.Equal(8, Grid.SlotsRequiredToMove);
+        Assert.Equal(0, Grid.waterSlots);
+        Assert.Equal(0.5f, Gm.LakeMultiplier);
+        Assert.Equal("Pine Lake", Object.FindObjectOfType<LakeIntroduction>().title.text);
+        game.Execute("wait 8");
+        Assert.Equal("x1.5", Text("fishPerSecMultiplierText"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // World map: lake button, then the lake's popup move button, then the confirmation.
+    static void MapMove(Game game, int lake)
+    {
+        game.Execute("press worldMapButton");
+        game.Execute("press levelButtons[" + (lake - 1) + "]");
+        game.Execute("press moveButton");
+        game.Execute("press _confirmationPopup");
+        game.Execute("wait 5");
+    }
+
+    [Fact]
+    public void TheWorldMapMovesToTheNextLakeAndBackKeepingMemoryLanesShare()
+    {
+        Game game = Start.NewGame();
+        Grid.SlotsRequiredToMove = 0; // every land tile cleared (the lake view's job)
+        game.Execute("press worldMapButton");
+        game.Execute("press levelButtons[2]");
+        Assert.Throws<System.ArgumentException>(() => Game.Find("moveButton")); // lake 3 is two lakes on
+        game.Execute("press worldMap/Close");
+
+        MapMove(game, 2);
+        Assert.Equal(2, Grid.currentLake);
+        Assert.Equal(2, Globals.Instance.LevelManager.currentLevel);
+
+        Perk(PerkType.MemoryLane).Upgrade(false); // a level bought on a later lake
+        GiveFish(game, 1000);
+        MapMove(game, 1);
+
+        Assert.Equal(1, Grid.currentLake);
+        Assert.Equal(50m, Fish);
+        Assert.Equal(2, Global.Instance.CurrentGameData.lakeData.highestLakeReached);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void LeftAltAndADigitJumpToThatLake()
+    {
+        Game game = Start.NewGame();
+
+        game.Execute("key LeftAlt+Alpha3");
+        game.Execute("wait 2");
+
+        Assert.Equal(3, Grid.currentLake);
+        Assert.Equal(12, Grid.SlotsRequiredToMove);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    static void Retire(Game game)
+    {
+        game.Execute("press ascensionButton");
+        game.Execute("press retireButton");
+        game.Execute("press confirmationPopup");
+        game.Execute("wait 4");
+    }
+
+    [Fact]
+    public void RetiringBelowTheLakeRequirementIsLocked()
+    {
+        Game game = Start.NewGame();
+        GiveFish(game, 100);
+
+        game.Execute("press ascensionButton");
+        Assert.True(UIManager.Instance.hud.ascension.lockedOverlay.gameObject.activeSelf);
+        Assert.Equal("Reach Lake 5 to unlock Retirement.", Text("requirementText"));
+        game.Execute("press retireButton");
+        game.Execute("press confirmationPopup");
+        game.Execute("wait 4");
+
+        Assert.Equal(0, Global.Instance.CurrentGameData.ascensions);
+        Assert.Equal(100m, Fish);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void RetiringAtLakeFiveResetsTheRunForAHigherSavedMultiplier()
+    {
+        Game game = PerkView();
+        GiveFish(game, 100);
+        game.Execute("press upgradeButtons[0]/_purchaseButton");
+        game.Execute("press Main Camera/mainButton");
+        game.Execute("key LeftAlt+Alpha5");
+        game.Execute("wait 6");
+        Gm.HighestWaterCount = 20; // twenty water tiles cleared on one lake (the lake view's job)
+        GiveFish(game, 1000);
+        Color shirt = Globals.Instance.Player.shirtSprite.color;
+
+        Retire(game);
+
+        Assert.Equal(1, Grid.currentLake);
+        Assert.Equal(0, Perk(PerkType.Autorod).CurrentLevel);
+        Assert.Empty(Globals.Instance.Player.Autorods);
+        Assert.Equal(0m, Fish);
+        Assert.Equal(1, Global.Instance.CurrentGameData.ascensions);
+        Assert.Equal(1f, Global.Instance.CurrentGameData.ascensionMultiplier); // lake 5 x 20 tiles / 100
+        Assert.Equal(1f, Gm.AscensionMultiplier);
+        Assert.NotEqual(shirt, Globals.Instance.Player.shirtSprite.color);
+        Assert.False(Globals.Instance.Ascension.IsAscending);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    static Investing Investing => Globals.Instance.Player.Investing;
+
+    [Fact]
+    public void InvestingStakesAThirdPerTrackMovesEachCycleAndWithdrawsTheValue()
+    {
+        Game game = Start.NewGame();
+        Perk(PerkType.LowRiskFinvesting).Upgrade(false); // the perk's first level (the perk job)
+        GiveFish(game, 60);
+        game.Execute("press investingButton");
+        game.Execute("press deposit");
+        Assert.False(Investing.Invested); // under 100 fish
+        Assert.Equal(60m, Fish);
+
+        GiveFish(game, 240);
+        game.Execute("press deposit");
+        Assert.True(Investing.Invested);
+        Assert.Equal(200m, Fish);
+        Assert.Equal("100", Text("lowRiskValueText"));
+        Assert.Equal("Withdraw", Text("deposit"));
+        var line = UIManager.Instance.investingPanel.InvestingGraph.lowTrackLine;
+        int points = line.positionCount;
+
+        game.Execute("wait 600"); // ten cycles
+        Assert.NotEqual(100m, Investing.lowRiskTrack.GetCurrentValue());
+        Assert.NotEqual("+0.00%", Text("lowRiskChangeText"));
+        Assert.True(line.positionCount > points);
+        decimal value = Investing.GetTotalValue();
+
+        game.Execute("press deposit");
+        game.Execute("wait 1");
+        Assert.False(Investing.Invested);
+        Assert.Null(Investing.lowRiskTrack);
+        Assert.Equal(decimal.Round(200m + value), Fish);
+        Assert.Equal(0, line.positionCount);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AfterAReloadTheTracksWalkOnFromWhereTheyStood()
+    {
+        string data = System.IO.Directory.CreateTempSubdirectory().FullName;
+        Game game = Start.NewGame(data);
+        Perk(PerkType.LowRiskFinvesting).Upgrade(false);
+        GiveFish(game, 300);
+        game.Execute("press investingButton");
+        game.Execute("press deposit");
+        // The walk at its top (+2 %, the level-1 limit), as many cycles may leave it.
+        Global.Instance.CurrentGameData.investingData.lowRiskCurrentMultiplier = 1.02f;
+        Global.Instance.CurrentGameData.investingData.lowRiskCurrentValue = 102m;
+        game.Execute("quit");
+
+        game = Start.NewGame(data);
+        Assert.Equal(102m, Investing.lowRiskTrack.GetCurrentValue());
+        game.Execute("wait 60");
+
+        Assert.True(Investing.lowRiskTrack.GetCurrentChange() > 1.3f, Investing.lowRiskTrack.GetCurrentChange().ToString());
+        Assert.Empty(Engine.Exceptions);
+    }
+}
