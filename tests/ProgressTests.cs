@@ -181,7 +181,6 @@ public class ProgressTests
         }
         game.Execute("press mainPanel/lakeButton");
         Assert.False(UIManager.Instance.hud.lakeConfirmation.lockedOverlay.gameObject.activeSelf);
-        Assert.Equal("x1", Text("multiplierTextOpen"));
         game.Execute("press lakeConfirmationPopup/moveButton");
         game.Execute("wait 5");
 

@@ -220,6 +220,12 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => live;
+        // As Unity's native getter: reading a destroyed object throws.
+        public bool isActiveAndEnabled => destroyed ? throw new MissingReferenceException($"The object of type '{GetType().Name}' has been destroyed but you are still trying to access it.") : live;
+    }
+
+    public class MissingReferenceException : System.Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 }

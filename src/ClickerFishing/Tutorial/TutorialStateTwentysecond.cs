@@ -6,12 +6,12 @@ using ClickerFishing.UI;
 namespace ClickerFishing.Tutorial
 {
     /// <summary>
-    /// Step that guides the player through the world map to move to another lake.
+    /// Step that guides the player through the lake confirmation panel to move to another lake.
     /// </summary>
     public class TutorialStateTwentysecond : TutorialState
     {
         /// <summary>
-        /// Public and starting true, so the help popup appears only on the first map open in this
+        /// Public and starting true, so the help popup appears only on the first panel open in this
         /// step.
         /// </summary>
         public bool firstMapOpen = true;
@@ -37,7 +37,7 @@ namespace ClickerFishing.Tutorial
             Globals.Instance.EventManager.EventTimers.AllowBosses(false);
             Globals.Instance.EventManager.EventTimers.AllowChests(false);
 
-            UIManager.Instance.worldMap.WorldMapOpenedEvent += new WorldMap.WorldMapOpened(PanelOpened);
+            UIManager.Instance.hud.lakeConfirmation.PanelOpenedEvent += new LakeConfirmationPanel.PanelOpened(PanelOpened);
             // Events are wired after the finger is placed, so only opens and lake changes after
             // Start are handled.
             Globals.Instance.GridManager.LakeChangedEvent += new GridManager.LakeChanged(LakeChanged);
@@ -56,7 +56,7 @@ namespace ClickerFishing.Tutorial
         {
             // A new delegate for the same instance method compares equal, so this still removes
             // the earlier subscription.
-            UIManager.Instance.worldMap.WorldMapOpenedEvent -= new WorldMap.WorldMapOpened(PanelOpened);
+            UIManager.Instance.hud.lakeConfirmation.PanelOpenedEvent -= new LakeConfirmationPanel.PanelOpened(PanelOpened);
             Globals.Instance.GridManager.LakeChangedEvent -= new GridManager.LakeChanged(LakeChanged);
 
             base.OnDisable();
@@ -80,7 +80,7 @@ namespace ClickerFishing.Tutorial
             }
             else
             {
-                // If the map closes without a move, the finger goes back to the lake button.
+                // If the panel closes without a move, the finger goes back to the lake button.
                 tutorialManager.fingerSprite.Hide();
                 tutorialManager.fingerSprite.PointAtTransform(UIManager.Instance.mainPanel.lakeButton.transform, FingerSpriteMover.PointingDirection.Up);
             }

@@ -75,9 +75,10 @@ namespace ClickerFishing.Tutorial
         // Wait for popup to disappear to finish state, or else state is checked inside popup.
         IEnumerator CompleteStateRoutine()
         {
-            // Wait while popup is unfinished
+            // Wait while popup is unfinished; the popup destroys itself on close, so a destroyed
+            // one counts as finished
             if (tutorialTextBox != null && tutorialTextBox.isActiveAndEnabled)
-                yield return new WaitWhile(() => tutorialTextBox.isActiveAndEnabled);
+                yield return new WaitWhile(() => tutorialTextBox != null && tutorialTextBox.isActiveAndEnabled);
 
             stateCompleted = true;
         }
