@@ -20,7 +20,6 @@ public class EventTests
     static EventManager Events => Globals.Instance.EventManager;
     static GameManager Game => Globals.Instance.GameManager;
     static EventData Saved => Global.Instance.CurrentGameData.eventData;
-    static string Text(string name) => Host.Game.Find(name).GetComponent<TMPro.TMP_Text>().text;
 
     // A player past the tutorial (set in the save: playing it through is the tutorial's job), started again.
     // bossTimer: the boss countdown left in the save.
@@ -121,7 +120,7 @@ public class EventTests
         game.Execute("wait 1");
         Assert.Equal(6m, Game.GetFishCollected());
         Assert.Equal(2, Game.GoldFish);
-        Assert.Equal("x3.0", Text("fishPerTapMultiplierText"));
+        Assert.Equal("x3.0", Start.Text("fishPerTapMultiplierText"));
 
         game.Execute("wait 31");
         game.Execute("tap");
@@ -208,9 +207,9 @@ public class EventTests
         Assert.Equal(BossEvent.BossType.HornShark, UIManager.Instance.bossGallery.NewBossCaught);
         game.Execute("press settingsButton");
         game.Execute("press bossGalleryButton");
-        Assert.Equal("Horn Shark", Text("bossGallery/elements[0]/titleText"));
-        Assert.Equal("x1", Text("bossGallery/elements[0]/amountCaughtText"));
-        Assert.Equal("???", Text("bossGallery/elements[1]/titleText"));
+        Assert.Equal("Horn Shark", Start.Text("bossGallery/elements[0]/titleText"));
+        Assert.Equal("x1", Start.Text("bossGallery/elements[0]/amountCaughtText"));
+        Assert.Equal("???", Start.Text("bossGallery/elements[1]/titleText"));
         Assert.Equal(BossEvent.BossType.Null, UIManager.Instance.bossGallery.NewBossCaught);
         Assert.Empty(Engine.Exceptions);
     }
@@ -265,7 +264,7 @@ public class EventTests
         Events.rainEvent.Activate(10);
         game.Execute("wait 1");
         Assert.Equal(2, Game.CombinedIdleMultiplier);
-        Assert.Equal("x2.0", Text("fishPerSecMultiplierText"));
+        Assert.Equal("x2.0", Start.Text("fishPerSecMultiplierText"));
 
         game.Execute("wait 15");
         Assert.True(Events.rainEvent.IsActive);
@@ -364,7 +363,7 @@ public class EventTests
         Assert.True(reward > 0);
 
         game.Execute("press CheapChest(Clone)");
-        Assert.Equal($"<sprite=\"iconsUI\" name=\"fish02\">{NumberFormatter.FormatNumber(reward)}", Text("CheapChestPopup(Clone)/rewardText"));
+        Assert.Equal($"<sprite=\"iconsUI\" name=\"fish02\">{NumberFormatter.FormatNumber(reward)}", Start.Text("CheapChestPopup(Clone)/rewardText"));
         game.Execute("wait 6");
         Assert.False(UIManager.Instance.CurrentOpenPopup.GetComponent<CheapChestPopup>().adButton.gameObject.activeSelf);
         game.Execute("press claimButton");
@@ -414,7 +413,7 @@ public class EventTests
         var perks = Globals.Instance.Player.PerkManager.playerPerks;
         TimedChest chest = (TimedChest)SpawnChest(game, 2);
         game.Execute("press TimedChest(Clone)");
-        Assert.Equal("<sprite=\"iconsUI\" name=\"goldfish01\">4", Text("purchaseButton"));
+        Assert.Equal("<sprite=\"iconsUI\" name=\"goldfish01\">4", Start.Text("purchaseButton"));
         game.Execute("press purchaseButton"); // too few gold fish: the bowl opens instead
         Assert.False(chest.Unlocked);
         Assert.Equal(0, perks.Sum(p => p.ChestBonusCount));
@@ -459,8 +458,8 @@ public class EventTests
         Assert.Equal(UniqueFishManager.UniqueFishType.MarbleTrout, UIManager.Instance.uniqueFishGallery.NewFishCaught);
         game.Execute("press settingsButton");
         game.Execute("press uniqueGalleryButton");
-        Assert.NotEqual("???", Text("uniqueFishGallery/elements[0]/titleText"));
-        Assert.Equal("???", Text("uniqueFishGallery/elements[1]/titleText"));
+        Assert.NotEqual("???", Start.Text("uniqueFishGallery/elements[0]/titleText"));
+        Assert.Equal("???", Start.Text("uniqueFishGallery/elements[1]/titleText"));
         Assert.Empty(Engine.Exceptions);
     }
 }

@@ -19,13 +19,7 @@ public class LakeGridTests
     // the LeftAlt+digit keys), in the lake view, holding the given fish (given rather than earned).
     static Game Lake(int lake = 1, decimal fish = 0)
     {
-        string data = Directory.CreateTempSubdirectory().FullName;
-        Game game = Start.NewGame(data);
-        game.Execute("press acceptToggle");
-        game.Execute("press acceptButton");
-        Global.Instance.CurrentGameData.tutorialState = TutorialManager.TutorialStateType.Finished;
-        game.Execute("quit");
-        game = Start.NewGame(data);
+        Game game = Start.Played();
         if (lake > 1)
         {
             game.Execute("key LeftAlt+Alpha" + lake);

@@ -13,18 +13,6 @@ public class MainViewTests
 {
     static GameManager Fish => Globals.Instance.GameManager;
 
-    // A saved game whose player accepted the terms and finished the tutorial (the tutorial's own path is far too long).
-    static Game Played()
-    {
-        string data = Directory.CreateTempSubdirectory().FullName;
-        Game first = Start.NewGame(data);
-        first.Execute("press acceptToggle");
-        first.Execute("press acceptButton");
-        Global.Instance.CurrentGameData.tutorialState = TutorialManager.TutorialStateType.Finished;
-        first.Execute("quit");
-        return Start.NewGame(data);
-    }
-
     // Clears the lake's first (free) tile and drops a fish trap on it, then goes back to the main view.
     static void PlaceTrap(Game game, bool back = true)
     {
@@ -42,7 +30,6 @@ public class MainViewTests
         }
     }
 
-    static string Text(string name) => Game.Find(name).GetComponent<TMPro.TMP_Text>().text;
 
     [Fact]
     public void TapsCatchFishWithFloatingTextBobberJumpAndTapSound()
@@ -53,7 +40,7 @@ public class MainViewTests
         game.Execute("tap");
         game.Execute("wait 0.2");
 
-        Assert.Equal("3", Text("fishCollectedText"));
+        Assert.Equal("3", Start.Text("fishCollectedText"));
         Assert.Contains(Object.FindObjectsOfType<FloatingText>(), t => t.GetComponent<TMPro.TMP_Text>().text.Contains("+1"));
         FishingRod rod = Globals.Instance.Player.FishingRod;
         Assert.Equal("bobber_jump", rod.GetComponentInChildren<Bobber>().GetComponent<Animator>().currentStateName);
@@ -64,14 +51,14 @@ public class MainViewTests
     [Fact]
     public void ToolsAndAutorodsPayEverySecondAndTheHudShowsAndPulsesTheRates()
     {
-        Game game = Played();
+        Game game = Start.Played();
         PlaceTrap(game, back: false);
         game.Execute("wait 0.1");
         Assert.NotEqual(Color.white, Game.Find("fishPerSecondText").GetComponent<TMPro.TMP_Text>().color);
         game.Execute("press Main Camera/mainButton");
         game.Execute("wait 5");
-        Assert.Equal("1", Text("fishPerSecondText"));
-        Assert.Equal("x1.0", Text("fishPerSecMultiplierText"));
+        Assert.Equal("1", Start.Text("fishPerSecondText"));
+        Assert.Equal("x1.0", Start.Text("fishPerSecMultiplierText"));
         decimal before = Fish.GetFishCollected();
         game.Execute("wait 10");
         Assert.Equal(10, Fish.GetFishCollected() - before);
@@ -93,7 +80,7 @@ public class MainViewTests
         Game game = Start.NewGame();
         Fish.AddFish(1234567); // given rather than tapped
         game.Execute("wait 1");
-        Assert.Equal("1.23M", Text("fishCollectedText"));
+        Assert.Equal("1.23M", Start.Text("fishCollectedText"));
         Assert.Equal("999", NumberFormatter.FormatNumber(999m));
         Assert.Equal("98.76B", NumberFormatter.FormatNumber(98765432109m));
         Assert.Equal("1d 2h 3m 4s", NumberFormatter.FormatTimeLeft(93784, 4));
@@ -104,7 +91,7 @@ public class MainViewTests
     [Fact]
     public void ViewButtonsMoveTheCameraSwapTapAreasAndPanelsAndEscapeClosesThePopup()
     {
-        Game game = Played();
+        Game game = Start.Played();
         CameraMovement camera = Globals.Instance.CameraMovement;
         InputManager input = Globals.Instance.InputManager;
         UIManager ui = UIManager.Instance;
@@ -142,7 +129,7 @@ public class MainViewTests
     [Fact]
     public void ThePlayerFallsAsleepWhenIdleAndWakesOnTheNextTap()
     {
-        Game game = Played();
+        Game game = Start.Played();
         Player player = Globals.Instance.Player;
         PlayerStateManager states = player.GetComponentInChildren<PlayerStateManager>();
         game.Execute("tap");
@@ -164,12 +151,12 @@ public class MainViewTests
     [Fact]
     public void DoubleIncomePaysTheDoubledFishPerSecondTheHudShows()
     {
-        Game game = Played();
+        Game game = Start.Played();
         PlaceTrap(game);
         // The boost as the starter bundle or a saved boost turns it on.
         Globals.Instance.EventManager.EventTimers.ActivateBoost(ClickerFishing.Shop.Shop.BoostType.DoubleIncome1, 600);
         game.Execute("wait 1");
-        Assert.Equal("2", Text("fishPerSecondText"));
+        Assert.Equal("2", Start.Text("fishPerSecondText"));
         decimal before = Fish.GetFishCollected();
         game.Execute("wait 10");
         Assert.Equal(20, Fish.GetFishCollected() - before);

@@ -17,7 +17,6 @@ public class ProgressTests
     static GridManager Grid => Globals.Instance.GridManager;
     static decimal Fish => decimal.Round(Gm.GetFishCollected());
     static PerkBase Perk(PerkType type) => Globals.Instance.Player.PerkManager.GetPlayerPerkByType(type);
-    static string Text(string path) => Game.Find(path).GetComponent<TMP_Text>().text;
 
     // Fish given at once stand for many taps.
     static void GiveFish(Game game, decimal fish)
@@ -60,8 +59,8 @@ public class ProgressTests
 
         Assert.Equal(1, Perk(PerkType.Autorod).CurrentLevel);
         Assert.Equal(150m, Fish);
-        Assert.EndsWith(">75", Text("upgradeButtons[0]/priceText"));
-        Assert.EndsWith(">1", Text("upgradeButtons[0]/levelText"));
+        Assert.EndsWith(">75", Start.Text("upgradeButtons[0]/priceText"));
+        Assert.EndsWith(">1", Start.Text("upgradeButtons[0]/levelText"));
         Assert.Single(Globals.Instance.Player.Autorods);
         game.Execute("wait 10");
         Assert.True(Fish >= 151m);
@@ -84,7 +83,7 @@ public class ProgressTests
         Assert.Equal(20, Perk(PerkType.Autorod).CurrentLevel);
         Assert.Equal(fish, Gm.GetFishCollected());
         Assert.False(UIManager.Instance.upgradePanel.upgradeButtons[0]._purchaseButton.gameObject.activeSelf);
-        Assert.EndsWith(">MAX", Text("upgradeButtons[0]/levelText"));
+        Assert.EndsWith(">MAX", Start.Text("upgradeButtons[0]/levelText"));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -112,7 +111,7 @@ public class ProgressTests
     public void UnlockingEarlyCostsFiveGoldFishATileElseOpensTheBowlOrTheShop()
     {
         Game game = PerkView();
-        Assert.Equal("Clear 3 more water tiles to unlock", Text("upgradeButtons[2]/perkLockedOverlay/unlockRequirementText"));
+        Assert.Equal("Clear 3 more water tiles to unlock", Start.Text("upgradeButtons[2]/perkLockedOverlay/unlockRequirementText"));
 
         game.Execute("press upgradeButtons[2]/unlockButton");
         Assert.True(UIManager.Instance.hud.bowl.gameObject.activeSelf); // the bowl holds 22 gold fish
@@ -192,7 +191,7 @@ public class ProgressTests
         Assert.Equal(0.5f, Gm.LakeMultiplier);
         Assert.Equal("Pine Lake", Object.FindObjectOfType<LakeIntroduction>().title.text);
         game.Execute("wait 8");
-        Assert.Equal("x1.5", Text("fishPerSecMultiplierText"));
+        Assert.Equal("x1.5", Start.Text("fishPerSecMultiplierText"));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -259,7 +258,7 @@ public class ProgressTests
 
         game.Execute("press ascensionButton");
         Assert.True(UIManager.Instance.hud.ascension.lockedOverlay.gameObject.activeSelf);
-        Assert.Equal("Reach Lake 5 to unlock Retirement.", Text("requirementText"));
+        Assert.Equal("Reach Lake 5 to unlock Retirement.", Start.Text("requirementText"));
         game.Execute("press retireButton");
         game.Execute("press confirmationPopup");
         game.Execute("wait 4");
@@ -313,14 +312,14 @@ public class ProgressTests
         game.Execute("press deposit");
         Assert.True(Investing.Invested);
         Assert.Equal(200m, Fish);
-        Assert.Equal("100", Text("lowRiskValueText"));
-        Assert.Equal("Withdraw", Text("deposit"));
+        Assert.Equal("100", Start.Text("lowRiskValueText"));
+        Assert.Equal("Withdraw", Start.Text("deposit"));
         var line = UIManager.Instance.investingPanel.InvestingGraph.lowTrackLine;
         int points = line.positionCount;
 
         game.Execute("wait 600"); // ten cycles
         Assert.NotEqual(100m, Investing.lowRiskTrack.GetCurrentValue());
-        Assert.NotEqual("+0.00%", Text("lowRiskChangeText"));
+        Assert.NotEqual("+0.00%", Start.Text("lowRiskChangeText"));
         Assert.True(line.positionCount > points);
         decimal value = Investing.GetTotalValue();
 

@@ -23,7 +23,6 @@ public class ShopServicesTests : IDisposable
     static GameData Data => Global.Instance.CurrentGameData;
     static ShopPopup ShopPopup => UIManager.Instance.shopPopup;
     static bool Shown(string path) => Engine.AllObjects().Any(o => o.name == path.Split('/')[1] && o.transform.parent.name == path.Split('/')[0]);
-    static string Text(string path) => Game.Find(path).GetComponent<TMPro.TMP_Text>().text;
 
     // The stand-ins' test switches and the shop's statics are process-wide: no test leaves them on for the next game.
     public void Dispose() => (Advertisement.TestReady, Advertisement.TestFinishNextShow, StandInStore.ApproveNextPurchase, Debug.Handler, ShopS.isShopOpen) = (false, false, false, null, false);
@@ -34,7 +33,7 @@ public class ShopServicesTests : IDisposable
         Game game = Start.NewGame();
         game.Execute("press shopButton");
         Assert.True(ShopPopup.isActiveAndEnabled);
-        Assert.Equal("$1.99", Text("goldfishHolder/elements[1]/priceText"));
+        Assert.Equal("$1.99", Start.Text("goldfishHolder/elements[1]/priceText"));
 
         game.Execute("press goldfishHolder/elements[1]/PurchasePressed");
         Assert.Equal(0, GM.GoldFish);
@@ -59,7 +58,7 @@ public class ShopServicesTests : IDisposable
         game.Execute("press shopButton");
         Assert.True(ShopPopup.goldfishHolder.errorOverlay.gameObject.activeSelf);
         Assert.True(ShopPopup.bundleHolder.errorOverlay.gameObject.activeSelf);
-        Assert.Equal("", Text("goldfishHolder/elements[0]/priceText"));
+        Assert.Equal("", Start.Text("goldfishHolder/elements[0]/priceText"));
         game.Execute("press closeButton");
         game.Execute("press bowlButtonTransform");
         Assert.True(UIManager.Instance.hud.bowl.errorOverlay.gameObject.activeSelf);
@@ -131,7 +130,7 @@ public class ShopServicesTests : IDisposable
         Assert.Equal(302, GM.GoldFish);
         Assert.Equal(22, ShopS.GoldFishInBowl);
         Assert.Equal(22, Data.shopData.goldFishInBowl);
-        Assert.Equal("24", Text("goldFishInBowlText"));
+        Assert.Equal("24", Start.Text("goldFishInBowlText"));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -143,8 +142,8 @@ public class ShopServicesTests : IDisposable
         GoldFishBowl bowl = UIManager.Instance.hud.bowl.bowl;
         Assert.True(bowl.tier1sprite.activeSelf);
         Assert.False(bowl.tier2sprite.activeSelf);
-        Assert.Equal("<sprite=\"iconsUI\" name=\"goldfish01\">22", Text("totalGoldFishText"));
-        Assert.Equal("$4.99", Text("bowl/purchaseButton/priceText"));
+        Assert.Equal("<sprite=\"iconsUI\" name=\"goldfish01\">22", Start.Text("totalGoldFishText"));
+        Assert.Equal("$4.99", Start.Text("bowl/purchaseButton/priceText"));
 
         game.Execute("press bowl/purchaseButton");
         Assert.Equal((0, 20), (GM.GoldFish, ShopS.GoldFishInBowl));
@@ -152,7 +151,7 @@ public class ShopServicesTests : IDisposable
         StandInStore.ApproveNextPurchase = true;
         game.Execute("press bowl/purchaseButton");
         Assert.Equal((22, 20, 1.2f), (GM.GoldFish, ShopS.GoldFishInBowl, ShopS.GoldFishBowlMultiplier));
-        Assert.Equal("24", Text("goldFishInBowlText"));
+        Assert.Equal("24", Start.Text("goldFishInBowlText"));
         Assert.Equal("fishbowl", AppsFlyer.Events.Single().values["af_content_type"]);
 
         // Past the second threshold the bowl shows three tiers.
@@ -174,7 +173,7 @@ public class ShopServicesTests : IDisposable
         game.Execute("wait 0.1");
         Assert.True(UIManager.Instance.bundlePopup.isActiveAndEnabled);
         Assert.Equal(1, Data.starterBundleStep);
-        Assert.Equal("Buy for $5.99", Text("bundlePopup/priceText"));
+        Assert.Equal("Buy for $5.99", Start.Text("bundlePopup/priceText"));
 
         game.Execute("press BuyButtonPressed");
         Assert.True(UIManager.Instance.bundlePopup.isActiveAndEnabled);
@@ -225,7 +224,7 @@ public class ShopServicesTests : IDisposable
         Assert.False(ShopPopup.loadingOverlay.gameObject.activeSelf);
         Assert.False(helper.WaitingForUpdate || helper.loadingPrices);
         Assert.InRange(helper.previousPriceUpdateTime, 1.5f, 3f);
-        Assert.Equal("$0.99", Text("goldfishHolder/elements[0]/priceText"));
+        Assert.Equal("$0.99", Start.Text("goldfishHolder/elements[0]/priceText"));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -245,7 +244,7 @@ public class ShopServicesTests : IDisposable
         game.Execute("press rainAdButton");
         Assert.True(Globals.Instance.EventManager.rainEvent.IsActive);
         Assert.Equal(1, Data.rainAdsWatched);
-        Assert.Equal("4 more ads for 20 hours of rain!", Text("bonusText"));
+        Assert.Equal("4 more ads for 20 hours of rain!", Start.Text("bonusText"));
 
         for (int i = 0; i < 3; i++)
         {
@@ -314,7 +313,7 @@ public class ShopServicesTests : IDisposable
         decimal fps = GM.CombinedFishPerSecond;
         Assert.True(fps > 0);
         Assert.True(UIManager.Instance.fishGainedWhileAwayPopup.isActiveAndEnabled);
-        Assert.InRange(int.Parse(Text("fishesText").Split('>').Last()), 600, 603);
+        Assert.InRange(int.Parse(Start.Text("fishesText").Split('>').Last()), 600, 603);
         Assert.InRange(GM.GetFishCollected(), fps * 600, fps * 606);
         Assert.Empty(Engine.Exceptions);
     }
@@ -338,7 +337,7 @@ public class ShopServicesTests : IDisposable
 
         Start.NewGame(data);
         Engine.Run(0.5f);
-        Assert.Equal("2", Text("fishCollectedText"));
+        Assert.Equal("2", Start.Text("fishCollectedText"));
         Assert.Equal(7, GM.GoldFish);
         Assert.InRange(Globals.Instance.EventManager.rainEvent.GetDurationLeft(), 3280, 3300);
         Assert.True(Globals.Instance.AudioManager.SoundMuted);
@@ -366,7 +365,7 @@ public class ShopServicesTests : IDisposable
     {
         Game game = Start.NewGame();
         game.Execute("press settingsButton");
-        Assert.Equal("Version 1.0", Text("textVersion"));
+        Assert.Equal("Version 1.0", Start.Text("textVersion"));
         game.Execute("press MuteSoundPressed");
         game.Execute("press MuteMusicPressed");
         Assert.True(Data.settingsData.soundMuted && Data.settingsData.musicMuted);
@@ -375,9 +374,9 @@ public class ShopServicesTests : IDisposable
 
         game.Execute("press LanguagePressed");
         game.Execute("press FI");
-        Assert.Equal(("Asetukset", "Versio 1.0", "Kieli"), (Text("titleSettings"), Text("textVersion"), Text("languagePanel/titleText")));
+        Assert.Equal(("Asetukset", "Versio 1.0", "Kieli"), (Start.Text("titleSettings"), Start.Text("textVersion"), Start.Text("languagePanel/titleText")));
         game.Execute("press EN");
-        Assert.Equal(("Settings", "Language"), (Text("titleSettings"), Text("languagePanel/titleText")));
+        Assert.Equal(("Settings", "Language"), (Start.Text("titleSettings"), Start.Text("languagePanel/titleText")));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -390,9 +389,9 @@ public class ShopServicesTests : IDisposable
         game.Execute("press rain1hButton");
         game.Execute("tap");
         game.Execute("press statsButton");
-        Assert.Equal(("Statistics", "5", "1"), (Text("_title"), Text("_goldfish"), Text("_fish")));
-        Assert.Equal(("X1", "X2", "-"), (Text("_lakeMultiplier"), Text("_rainMultiplier"), Text("_doubleIncomeTimer")));
-        Assert.NotEqual("-", Text("_rainMultiplierTimer"));
+        Assert.Equal(("Statistics", "5", "1"), (Start.Text("_title"), Start.Text("_goldfish"), Start.Text("_fish")));
+        Assert.Equal(("X1", "X2", "-"), (Start.Text("_lakeMultiplier"), Start.Text("_rainMultiplier"), Start.Text("_doubleIncomeTimer")));
+        Assert.NotEqual("-", Start.Text("_rainMultiplierTimer"));
         Assert.Empty(Engine.Exceptions);
     }
     [Fact]
@@ -437,7 +436,7 @@ public class ShopServicesTests : IDisposable
         GM.AddFish(2_000);
         game.Execute("wait 3");
         Assert.True(UIManager.Instance.rateMePopup.isActiveAndEnabled);
-        Assert.Equal("You caught your first million fish! Please rate the game.", Text("rateMePopup/description"));
+        Assert.Equal("You caught your first million fish! Please rate the game.", Start.Text("rateMePopup/description"));
         Assert.Equal(1, Data.gameRatedStep);
 
         game.Execute("press RateNowPressed");
@@ -484,7 +483,7 @@ public class ShopServicesTests : IDisposable
             if (body.EndsWith("true"))
             {
                 game.Execute("press promoButton");
-                Assert.Equal("Try our other game and get 10 goldfish!", Text("idleAnimalsPopup/rewardText"));
+                Assert.Equal("Try our other game and get 10 goldfish!", Start.Text("idleAnimalsPopup/rewardText"));
                 game.Execute("press idleAnimalsPopup/buttonTransform");
                 game.Execute("press promoButton");
                 game.Execute("press idleAnimalsPopup/buttonTransform");

@@ -1,4 +1,6 @@
 using System.IO;
+using ClickerFishing.Systems;
+using ClickerFishing.Tutorial;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -13,6 +15,21 @@ public static class Start
         data ??= Directory.CreateTempSubdirectory().FullName;
         return new Game(data, TextWriter.Null);
     }
+
+    // A saved game whose player accepted the terms and reached the given tutorial step (playing there is the
+    // tutorial's job, far too long for other tests), started again.
+    public static Game Played(TutorialManager.TutorialStateType state = TutorialManager.TutorialStateType.Finished, string data = null)
+    {
+        data ??= Directory.CreateTempSubdirectory().FullName;
+        Game first = NewGame(data);
+        first.Execute("press acceptToggle");
+        first.Execute("press acceptButton");
+        Global.Instance.CurrentGameData.tutorialState = state;
+        first.Execute("quit");
+        return NewGame(data);
+    }
+
+    public static string Text(string path) => Game.Find(path).GetComponent<TMPro.TMP_Text>().text;
 }
 
 public class StartTests

@@ -37,16 +37,6 @@ public class TutorialTests
         return game;
     }
 
-    // A saved game at the given step (its path there is too long to play in a test), started again.
-    static Game SavedAt(TutorialStateType state)
-    {
-        string data = Directory.CreateTempSubdirectory().FullName;
-        Game game = Accepted(data);
-        Global.Instance.CurrentGameData.tutorialState = state;
-        game.Execute("quit");
-        return Start.NewGame(data);
-    }
-
     static void Clear(Game game, GridSlot slot) => Play(game, "press " + slot.name, "press landTileInfoWindow/purchaseButton");
 
     [Fact]
@@ -127,7 +117,7 @@ public class TutorialTests
     [Fact]
     public void AfterARestartWithoutTheRainbowItsStepGoesBackToLaunchingIt()
     {
-        Game game = SavedAt(TutorialStateType.RainbowEvent);
+        Game game = Start.Played(TutorialStateType.RainbowEvent);
         game.Execute("wait 0.1");
         Assert.Equal(TutorialStateType.ActivateTapEvent, State);
 
@@ -142,7 +132,7 @@ public class TutorialTests
     [Fact]
     public void TheLakePanelLeadsToTheNextLakeWhoseGoldTileIntroducesSparklingWater()
     {
-        Game game = SavedAt(TutorialStateType.ChangeLake);
+        Game game = Start.Played(TutorialStateType.ChangeLake);
         Globals.Instance.GameManager.AddFish(5000); // the first lake's tiles, given rather than earned
         Play(game, "press Main Camera/lakeButton", "wait 8");
         foreach (GridSlot land in Slots(GridManager.SlotType.Land))
