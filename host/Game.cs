@@ -86,7 +86,7 @@ namespace Host
                     Press(Find(line.Trim().Substring(6).Trim()));
                     break;
                 case "drag":
-                    Drag(Find(arg), Find(words[2]));
+                    Gesture(Find(arg), Find(words[2]));
                     break;
                 case "key":
                     foreach (string key in arg.Split('+').SkipLast(1))
@@ -146,40 +146,15 @@ namespace Host
 
         static Vector2 ScreenPoint(GameObject target) => Camera.main.WorldToScreenPoint(target.transform.position);
 
-        // A finger on the object: UI objects get pointer events, objects with a collider Unity's mouse messages.
-        static void Press(GameObject target)
-        {
-            Vector2 point = ScreenPoint(target);
-            Touch(point, TouchPhase.Began);
-            bool collider = target.GetComponent<Collider2D>() != null && target.GetComponent<IPointerDownHandler>() == null && target.GetComponent<IPointerClickHandler>() == null;
-            if (collider)
-            {
-                Engine.SendMouse(target, "OnMouseDown");
-            }
-            else
-            {
-                EventSystem.Down(target, point);
-            }
-            Engine.Step(FrameTime);
-            Touch(point, TouchPhase.Ended);
-            if (collider)
-            {
-                Engine.SendMouse(target, "OnMouseUp");
-            }
-            else
-            {
-                EventSystem.Up(target, point);
-                EventSystem.Click(target, point);
-            }
-            Engine.Step(FrameTime);
-            Input.ClearTouches();
-            Input.SetMouse(point, false);
-        }
+        // A finger put on the object and lifted over `to` (a press when that is the object itself): UI objects get
+        // pointer events, objects with a collider Unity's mouse messages.
+        static void Press(GameObject target) => Gesture(target, target);
 
-        static void Drag(GameObject from, GameObject to)
+        static void Gesture(GameObject from, GameObject to)
         {
             Vector2 start = ScreenPoint(from), end = ScreenPoint(to);
-            bool collider = from.GetComponent<Collider2D>() != null;
+            bool drag = from != to;
+            bool collider = from.GetComponent<Collider2D>() != null && (drag || from.GetComponent<IPointerDownHandler>() == null && from.GetComponent<IPointerClickHandler>() == null);
             Touch(start, TouchPhase.Began);
             if (collider)
             {
@@ -188,10 +163,13 @@ namespace Host
             else
             {
                 EventSystem.Down(from, start);
+            }
+            if (drag && !collider)
+            {
                 EventSystem.BeginDrag(from, start);
             }
             Engine.Step(FrameTime);
-            for (int i = 1; i <= 4; i++)
+            for (int i = 1; drag && i <= 4; i++)
             {
                 Vector2 point = Vector2.Lerp(start, end, i / 4f);
                 Touch(point, TouchPhase.Moved);
@@ -210,10 +188,15 @@ namespace Host
             {
                 Engine.SendMouse(from, "OnMouseUp");
             }
-            else
+            else if (drag)
             {
                 EventSystem.EndDrag(from, end);
                 EventSystem.Up(from, end);
+            }
+            else
+            {
+                EventSystem.Up(from, end);
+                EventSystem.Click(from, end);
             }
             Engine.Step(FrameTime);
             Input.ClearTouches();
