@@ -24,8 +24,8 @@ public class ShopServicesTests : IDisposable
     static ShopPopup ShopPopup => UIManager.Instance.shopPopup;
     static bool Shown(string path) => Engine.AllObjects().Any(o => o.name == path.Split('/')[1] && o.transform.parent.name == path.Split('/')[0]);
 
-    // The stand-ins' test switches and the shop's statics are process-wide: no test leaves them on for the next game.
-    public void Dispose() => (Advertisement.TestReady, Advertisement.TestFinishNextShow, StandInStore.ApproveNextPurchase, Debug.Handler, ShopS.isShopOpen) = (false, false, false, null, false);
+    // The log handler and the shop's statics are process-wide: no test leaves them set for the next game.
+    public void Dispose() => (Debug.Handler, ShopS.isShopOpen) = (null, false);
 
     [Fact]
     public void TheStoreRefusesAPackAndAnApprovedOneGrantsItsGoldFish()

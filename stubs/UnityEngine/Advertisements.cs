@@ -45,6 +45,9 @@ namespace UnityEngine.Advertisements
         /// <summary>Set by tests only: the next show of a ready ad ends Finished.</summary>
         public static bool TestFinishNextShow;
 
+        // A new game starts with the test switches off, as the other stand-ins clear their state.
+        static Advertisement() => Engine.Resetting += () => (TestReady, TestFinishNextShow) = (false, false);
+
         static bool _initialized;
 
         public static void Initialize(string gameId, bool testMode)

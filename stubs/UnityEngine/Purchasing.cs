@@ -147,6 +147,9 @@ namespace UnityEngine.Purchasing
         /// <summary>Set by tests only: the next purchase is paid.</summary>
         public static bool ApproveNextPurchase;
 
+        // A new game starts with the switch off, as the other stand-ins clear their state.
+        static StandInStore() => Engine.Resetting += () => ApproveNextPurchase = false;
+
         readonly IStoreListener _listener;
         public ProductCollection products { get; }
 
