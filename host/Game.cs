@@ -23,6 +23,8 @@ namespace Host
         {
             this.output = output;
             Engine.Reset();
+            // The game's static state starts as in a new process.
+            ClickerFishing.Shop.Shop.isShopOpen = ClickerFishing.Shop.Shop.timeSkipActive = false;
             Application.persistentDataPath = dataPath;
             // The project settings: script execution order and layers.
             Engine.SetExecutionOrder(typeof(Global), -200);

@@ -118,7 +118,6 @@ public class ProgressTests
         Shop.GoldFishInBowl = 0;
         game.Execute("press upgradeButtons[2]/unlockButton");
         Assert.True(UIManager.Instance.shopPopup.gameObject.activeSelf);
-        UIManager.Instance.shopPopup.Close(); // an open shop stays open for the next game in this process (Shop.isShopOpen)
         Assert.True(UIManager.Instance.upgradePanel.upgradeButtons[2].Locked);
 
         Gm.GoldFish = 20; // gold fish bought

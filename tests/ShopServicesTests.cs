@@ -24,8 +24,8 @@ public class ShopServicesTests : IDisposable
     static ShopPopup ShopPopup => UIManager.Instance.shopPopup;
     static bool Shown(string path) => Engine.AllObjects().Any(o => o.name == path.Split('/')[1] && o.transform.parent.name == path.Split('/')[0]);
 
-    // The log handler and the shop's statics are process-wide: no test leaves them set for the next game.
-    public void Dispose() => (Debug.Handler, ShopS.isShopOpen) = (null, false);
+    // The log handler is process-wide: no test leaves it set for the next game.
+    public void Dispose() => Debug.Handler = null;
 
     [Fact]
     public void TheStoreRefusesAPackAndAnApprovedOneGrantsItsGoldFish()

@@ -13,6 +13,7 @@ public static class Start
     public static Game NewGame(string data = null)
     {
         data ??= Directory.CreateTempSubdirectory().FullName;
+        Random.InitState(1); // the game's rolls repeat whatever test ran before
         return new Game(data, TextWriter.Null);
     }
 

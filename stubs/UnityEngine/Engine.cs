@@ -94,13 +94,15 @@ namespace UnityEngine
         public static void ApplicationFocus(bool hasFocus) => Broadcast("OnApplicationFocus", b => true, hasFocus);
         public static void ApplicationPause(bool paused) => Broadcast("OnApplicationPause", b => true, paused);
 
-        // Destroys every object and forgets all hooks, time and input so that another game can start in this process.
+        // Ends the old game as the end of its process does (every object gone, none of its scripts called again) and
+        // forgets all hooks, time and input so that another game can start in this process.
         public static void Reset()
         {
             Resetting?.Invoke();
-            foreach (GameObject go in objects.Where(o => o.transform.parent is null).ToArray())
+            foreach (GameObject go in objects)
             {
-                DestroyNow(go);
+                go.components.ForEach(c => c.destroyed = true);
+                go.destroyed = true;
             }
             objects.Clear();
             behaviours.Clear();
