@@ -34,7 +34,7 @@ public class LakeGridTests
     static GridSlot[] Slots(params GridManager.SlotType[] types) => Grid.slots.Cast<GridSlot>().Where(s => types.Contains(s.type)).ToArray();
     static GridSlot[] FreeWater() => Slots(GridManager.SlotType.ShallowWater, GridManager.SlotType.DeepWater).Where(s => !s.hasContraption).ToArray();
 
-    // The fish held, without the fraction that AddFish's float step leaves.
+    // The whole fish held.
     static decimal Held() => decimal.Floor(Fish.GetFishCollected());
 
     static void Clear(Game game, GridSlot slot)
@@ -93,8 +93,10 @@ public class LakeGridTests
         game.Execute("press " + gold[0].name);
         Assert.Equal("Sparkling Shallow Water", Panel.landTileInfoWindow.title.text);
 
-        // The second gold tile takes a minute; without goldfish a press opens the bowl, with them it clears at once.
+        // The second gold tile takes a minute; without goldfish a press opens the bowl, with them it clears at once,
+        // ending its timer; neither raises the next price.
         Clear(game, gold[1]);
+        decimal price = Grid.NewWaterSlotPrice;
         game.Execute("press landTileInfoWindow/purchaseButton");
         Assert.True(UIManager.Instance.hud.bowl.gameObject.activeSelf);
         game.Execute("key Escape");
@@ -103,6 +105,9 @@ public class LakeGridTests
         Assert.Equal(GridManager.SlotType.ShallowWater, gold[1].type);
         Assert.True(gold[1].hasWhirlpool);
         Assert.Equal(4, Fish.GoldFish);
+        Assert.Equal(price, Grid.NewWaterSlotPrice);
+        game.Execute("pause");
+        Assert.False(LocalNotification.Scheduled.ContainsKey((int)LocalNotifications.NotificationID.GoldTileReady));
         Assert.Empty(Engine.Exceptions);
     }
 

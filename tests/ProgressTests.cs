@@ -287,6 +287,7 @@ public class ProgressTests
         Assert.Empty(Globals.Instance.Player.Autorods);
         Assert.Equal(0m, Fish);
         Assert.Equal(1, Global.Instance.CurrentGameData.ascensions);
+        Assert.Equal(0, Global.Instance.CurrentGameData.lakeData.highestWaterSlotCount); // the next retirement counts its own tiles
         Assert.Equal(1f, Global.Instance.CurrentGameData.ascensionMultiplier); // lake 5 x 20 tiles / 100
         Assert.Equal(1f, Gm.AscensionMultiplier);
         Assert.NotEqual(shirt, Globals.Instance.Player.shirtSprite.color);
@@ -340,6 +341,12 @@ public class ProgressTests
         GiveFish(game, 300);
         game.Execute("press investingButton");
         game.Execute("press deposit");
+        game.Execute("quit");
+
+        // A new stake walks on from no change.
+        game = Start.NewGame(data);
+        game.Execute("wait 60");
+        Assert.True(Investing.lowRiskTrack.GetCurrentChange() > -1.5f, Investing.lowRiskTrack.GetCurrentChange().ToString());
         // The walk at its top (+2 %, the level-1 limit), as many cycles may leave it.
         Global.Instance.CurrentGameData.investingData.lowRiskCurrentMultiplier = 1.02f;
         Global.Instance.CurrentGameData.investingData.lowRiskCurrentValue = 102m;

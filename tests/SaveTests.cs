@@ -1,5 +1,6 @@
 using System.IO;
 using ClickerFishing.Data;
+using ClickerFishing.Systems;
 using ClickerFishing.Systems.SaveLoad;
 using UnityEngine;
 using Xunit;
@@ -21,5 +22,20 @@ public class SaveTests
         Assert.Equal(7, loaded.goldFish);
         Assert.Equal(3, loaded.lake);
         Assert.Equal(9, loaded.lakeData.highestWaterSlotCount);
+    }
+
+    [Fact]
+    public void AQuitWhileTheFishCountUpSavesThemAllAndALoadGivesBackExactlyTheSaved()
+    {
+        string data = Directory.CreateTempSubdirectory().FullName;
+        Host.Game first = Start.NewGame(data);
+        Globals.Instance.GameManager.AddFish(999999999);
+        first.Execute("quit");
+        Start.NewGame(data).Execute("quit"); // before the load's count is done
+
+        Start.NewGame(data);
+        Engine.Run(1);
+        Assert.Equal(999999999m, Globals.Instance.GameManager.GetFishCollected());
+        Assert.Equal(999999999m, Global.Instance.CurrentGameData.fish);
     }
 }

@@ -306,6 +306,7 @@ public class ShopServicesTests : IDisposable
         (water.type, water.slotTypeName, water.hasContraption) = (GridManager.SlotType.ShallowWater, "Shallow", true);
         water.toolData = new ToolData { toolType = ToolBase.Tool.FishTrap, currentLevel = 1 };
         saved.timeAtAppExit = DateTime.Now.AddMinutes(-10);
+        saved.eventData.doubleIncomeTimer = 10; // a double-income boost's last seconds double none of the time away
         saves.Save(saved, "GameData");
 
         Start.NewGame(data);

@@ -246,24 +246,28 @@ namespace ClickerFishing
                 {
                     doubleIncomeTimer = Mathf.Max(doubleIncomeTimer - amount, 0);
                     Global.Instance.CurrentGameData.eventData.doubleIncomeTimer = doubleIncomeTimer;
+                    Globals.Instance.GameManager.DoubleIncome = _doubleIncome = doubleIncomeTimer > 0;
                 }
 
                 if (doubleRareFishChanceTimer > 0)
                 {
                     doubleRareFishChanceTimer = Mathf.Max(doubleRareFishChanceTimer - amount, 0);
                     Global.Instance.CurrentGameData.eventData.doubleRareFishChanceTimer = doubleRareFishChanceTimer;
+                    Globals.Instance.GameManager.DoubleRareFishChance = _doubleRareFishChance = doubleRareFishChanceTimer > 0;
                 }
 
                 if (doubleBaitChanceTimer > 0)
                 {
                     doubleBaitChanceTimer = Mathf.Max(doubleBaitChanceTimer - amount, 0);
                     Global.Instance.CurrentGameData.eventData.doubleBaitChanceTimer = doubleBaitChanceTimer;
+                    Globals.Instance.GameManager.DoubleBaitChance = _doubleBaitChance = doubleBaitChanceTimer > 0;
                 }
 
                 if (doubleGoldFishChanceTimer > 0)
                 {
                     doubleGoldFishChanceTimer = Mathf.Max(doubleGoldFishChanceTimer - amount, 0);
                     Global.Instance.CurrentGameData.eventData.doubleGoldFishChanceTimer = doubleGoldFishChanceTimer;
+                    Globals.Instance.GameManager.DoubleGoldFishChance = _doubleGoldFishChance = doubleGoldFishChanceTimer > 0;
                 }
             }
         }

@@ -185,13 +185,12 @@ namespace ClickerFishing
         }
 
         /// <summary>
-        /// Fish goes through AddFish, which is skipped while ascending and adds over several
-        /// frames. Boss and unique-fish data are created here when a save lacks them, so older
+        /// The saved fish are counted up over several frames, as AddFish does. Boss and unique-fish data are created here when a save lacks them, so older
         /// saves load with empty lists.
         /// </summary>
         private void LoadGame()
         {
-            AddFish(Global.Instance.CurrentGameData.fish);
+            StartCoroutine(AddFishToCollected(Global.Instance.CurrentGameData.fish));
             GoldFish = Global.Instance.CurrentGameData.goldFish;
             HighestWaterCount = Global.Instance.CurrentGameData.lakeData.highestWaterSlotCount;
             if (Global.Instance.CurrentGameData.bossData == null)
@@ -217,9 +216,8 @@ namespace ClickerFishing
         }
 
         /// <summary>
-        /// Leaves FishPerTap at 1 and clears the field without going through the HighestWaterCount
-        /// setter, so the saved lake value stays untouched. Stopping coroutines halts any fish
-        /// count still running.
+        /// Leaves FishPerTap at 1 and clears the fish and the highest water count, in the save too.
+        /// Stopping coroutines halts any fish count still running.
         /// </summary>
         public void AscensionReset()
         {
@@ -229,7 +227,8 @@ namespace ClickerFishing
             AutorodFishPerSecond = 0;
             ToolFishPerSecond = 0;
             FishPerTap = 1;
-            highestWaterCount = 0;
+            HighestWaterCount = 0;
+            ClickerFishing.Systems.Global.Instance.CurrentGameData.fish = 0;
         }
 
         void Update()
@@ -388,12 +387,12 @@ namespace ClickerFishing
 
         public void AddFish(decimal amount)
         {
-            // Skipped while ascending. The save value is written before the coroutine has added
-            // anything, so it holds the previous total until the next write.
+            // Skipped while ascending. The save holds the whole total at once, while the coroutine
+            // counts the shown fish up to it.
             if (!Globals.Instance.Ascension.IsAscending) // don't add fish losses when ascending
             {
                 StartCoroutine(AddFishToCollected(amount));
-                ClickerFishing.Systems.Global.Instance.CurrentGameData.fish = fish;
+                ClickerFishing.Systems.Global.Instance.CurrentGameData.fish += amount;
             }
         }
 
@@ -402,7 +401,7 @@ namespace ClickerFishing
             if (!Globals.Instance.Ascension.IsAscending) // don't add fish losses when ascending
             {
                 StartCoroutine(ScrollFishGained(amount, numberScrollDuration));
-                ClickerFishing.Systems.Global.Instance.CurrentGameData.fish = fish;
+                ClickerFishing.Systems.Global.Instance.CurrentGameData.fish += amount;
             }
         }
 
@@ -444,9 +443,8 @@ namespace ClickerFishing
         IEnumerator AddFishToCollected(decimal amountToAdd)
         {
             decimal floatAmount = amountToAdd;
-            // The factor is the float 0.1 written as a decimal. For 500 the step is about 50, so
-            // the amount arrives over roughly ten frames.
-            decimal fractionToAdd = (floatAmount * 0.100000001490116m);
+            // For 500 the step is 50, so the amount arrives over ten frames.
+            decimal fractionToAdd = (floatAmount * 0.1m);
             decimal leftOverDecimals = 0;
             while (floatAmount > 0)
             {
@@ -496,7 +494,7 @@ namespace ClickerFishing
         public void DecreaseFishCollected(decimal amount)
         {
             fish -= amount;
-            ClickerFishing.Systems.Global.Instance.CurrentGameData.fish = fish;
+            ClickerFishing.Systems.Global.Instance.CurrentGameData.fish -= amount;
         }
 
         public decimal GetFishCollected()

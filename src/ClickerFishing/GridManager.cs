@@ -600,7 +600,8 @@ namespace ClickerFishing
         //Clears the tile and adds a cost for every next one
         public void PurchaseNewWaterSlot(GridSlot slotToPurchase)
         {
-            var increaseCost = true;
+            // Only a purchase with fish raises the price.
+            var increaseCost = false;
             var createWhirlpool = false;
 
             // A gold tile moves through three states: first a fish purchase starts the timer
@@ -613,6 +614,7 @@ namespace ClickerFishing
                     if (Globals.Instance.GameManager.GetFishCollected() >= NewWaterSlotPrice)
                     {
                         Globals.Instance.GameManager.DecreaseFishCollected(decimal.Round(NewWaterSlotPrice));
+                        increaseCost = true;
                         
                         // Reads _goldSlotsClearedCount before it is incremented, so the first gold
                         // tile of a run waits the shortest time.
@@ -636,6 +638,10 @@ namespace ClickerFishing
                         Globals.Instance.GameManager.GoldFish -= slotToPurchase.GoldSlotPrice;
                         slotToPurchase.ReadyToBreak = true;
                         goldSlotClearing = false;
+                        // Clearing it ends its timer, as the timer's own end does.
+                        GoldSlotSetToClear = null;
+                        _goldSlotTimer = 0;
+                        Global.Instance.CurrentGameData.lakeData.goldSlotTimer = 0;
                         // Gold clears skip the price increase below. Only land purchases and
                         // starting a gold timer raise the next tile price.
                         increaseCost = false;
@@ -686,6 +692,7 @@ namespace ClickerFishing
                 if (Globals.Instance.GameManager.GetFishCollected() >= NewWaterSlotPrice)
                 {
                     Globals.Instance.GameManager.DecreaseFishCollected(decimal.Round(NewWaterSlotPrice));
+                    increaseCost = true;
 
                     slotToPurchase.ReadyToBreak = true;
                     

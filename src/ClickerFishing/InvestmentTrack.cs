@@ -38,7 +38,7 @@ namespace ClickerFishing {
 			
 			this.initialValue = initialValue;
 			currentValue = initialValue;
-			currentMultiplier = 0f;
+			currentMultiplier = 1f;
 		}
 
 		public virtual void UpdateTrack() {
