@@ -19,7 +19,8 @@ public class LocalNotifications : MonoBehaviour
       BossEvent1Hour,
       BossEventIncoming,
       IdleGainsMax,
-      TimedChestReady
+      TimedChestReady,
+      TapEventReady
    }
 
    void OnGUI()
@@ -62,7 +63,8 @@ public class LocalNotifications : MonoBehaviour
 
    public static void TapEventNotification(int secondsLeft)
    {
-      
+      CancelNotification((int)NotificationID.TapEventReady);
+      LocalNotification.SendNotification((int)NotificationID.TapEventReady, secondsLeft, Language.Get("Notification_TapEvent_Title"), Language.Get("Notification_TapEvent_Message"), new Color32(0xb9, 0x32, 0x00, 255), true, null, true, true, "app_icon", LocalNotification.NotificationExecuteMode.Inexact);
    }
 
    public static void SetBossEvent1HourNotification(int secondsLeft)

@@ -168,6 +168,7 @@ public class ProgressTests
         GiveFish(game, 500);
         game.Execute("press mainPanel/lakeButton");
         Assert.True(UIManager.Instance.hud.lakeConfirmation.lockedOverlay.gameObject.activeSelf);
+        Assert.Equal("x1", Start.Text("multiplierTextClosed"));
         game.Execute("press lakeConfirmationPopup/moveButton");
         game.Execute("wait 2");
         Assert.Equal(1, Grid.currentLake);
@@ -329,6 +330,11 @@ public class ProgressTests
         Assert.Null(Investing.lowRiskTrack);
         Assert.Equal(decimal.Round(200m + value), Fish);
         Assert.Equal(0, line.positionCount);
+        // The withdraw button withdraws too, and the other button deposits again.
+        game.Execute("press deposit");
+        game.Execute("press withdraw");
+        Assert.False(Investing.Invested);
+        Assert.Equal("Deposit", Start.Text("deposit"));
         Assert.Empty(Engine.Exceptions);
     }
 

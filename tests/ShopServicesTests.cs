@@ -192,9 +192,8 @@ public class ShopServicesTests : IDisposable
     [Fact]
     public void TheOfferBannerShowsAnOfferAndABoughtOneMakesWayForAnother()
     {
-        Game game = Start.NewGame();
+        Game game = Start.Played(); // on a new game the tutorial holds the first offer back
         SpecialOfferCanvas offers = UIManager.Instance.offerPopup;
-        offers.ChangeOffer(); // As on a lake change; on a new game the tutorial holds the first offer back.
         game.Execute("wait 1.5");
         SpecialOffer shown = offers.currentOffer;
         Assert.Contains(shown.type, new[] { SpecialOfferCanvas.OfferType.RareBundle, SpecialOfferCanvas.OfferType.GoldBundle, SpecialOfferCanvas.OfferType.StarterBundle });
@@ -353,7 +352,8 @@ public class ShopServicesTests : IDisposable
         game.Execute("press shopButton");
         game.Execute("press rain1hButton");
         game.Execute("pause");
-        Assert.Equal(new[] { 2, 4, 5 }, LocalNotification.Scheduled.Keys.OrderBy(k => k));
+        Assert.Equal(new[] { 2, 4, 5, 7 }, LocalNotification.Scheduled.Keys.OrderBy(k => k));
+        Assert.Equal("Tap event ready!", LocalNotification.Scheduled[7].title);
         Assert.InRange(LocalNotification.Scheduled[2].delay, 3590, 3600);
         Assert.Equal((3600L, "Your nets are full!"), (LocalNotification.Scheduled[5].delay, LocalNotification.Scheduled[5].title));
         game.Execute("resume");
@@ -392,6 +392,7 @@ public class ShopServicesTests : IDisposable
         game.Execute("press statsButton");
         Assert.Equal(("Statistics", "5", "1"), (Start.Text("_title"), Start.Text("_goldfish"), Start.Text("_fish")));
         Assert.Equal(("X1", "X2", "-"), (Start.Text("_lakeMultiplier"), Start.Text("_rainMultiplier"), Start.Text("_doubleIncomeTimer")));
+        Assert.Equal(("0", "0%"), (Start.Text("_fps"), Start.Text("_progressBarPercentage")));
         Assert.NotEqual("-", Start.Text("_rainMultiplierTimer"));
         Assert.Empty(Engine.Exceptions);
     }

@@ -140,6 +140,7 @@ namespace ClickerFishing.UI
         {
             _investing.Withdraw();
             _graph.Reset();
+            deposit.GetComponentInChildren<TextMeshProUGUI>().text = Language.Get("Invest_Deposit");
         }
 
         public override void Open()

@@ -55,9 +55,8 @@ namespace ClickerFishing.UI
             var audioSource = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
             audioSource.gameObject.SetActive(true);
             Globals.Instance.AudioManager.PlayAudio(audioSource, Audio.AudioManager.SFXType.ButtonOpen, false);
-            // "#.##" drops trailing zeros and a leading zero, so 1.5 shows "x1.5" and 0.75 shows
-            // "x.75".
-            multiplierTextOpen.text = "x" + Globals.Instance.GameManager.LakeMultiplier.ToString("#.##");
+            // The stored multiplier is a bonus, so 1 is added before display, as in the stats popup.
+            multiplierTextOpen.text = "x" + (1f + Globals.Instance.GameManager.LakeMultiplier).ToString("#.##");
             // Moving is locked while slots are still required or once lake 12 or beyond is
             // reached; the overlay is only hidden again by Close.
             if (Globals.Instance.GridManager.SlotsRequiredToMove > 0
@@ -65,7 +64,7 @@ namespace ClickerFishing.UI
             {
                 lockedOverlay.gameObject.SetActive(true);
                 multiplierTextClosedDescription.text = Language.Get("Nextlake_Current_Multiplier");
-                multiplierTextClosed.text = "x" + Globals.Instance.GameManager.LakeMultiplier.ToString("#.##");
+                multiplierTextClosed.text = "x" + (1f + Globals.Instance.GameManager.LakeMultiplier).ToString("#.##");
                 if (Globals.Instance.GridManager.currentLake >= 12)
                     requirementText.text = Language.Get("Nextlake_Final");
                 else

@@ -71,7 +71,7 @@ namespace ClickerFishing.UI
 
             // This relies on TutorialStateType ordering. Offers appear only after the MoveToMain3 step or
             // once the tutorial is complete.
-            if (Globals.Instance.GameManager.TutorialManager.currentStateType == TutorialManager.TutorialStateType.Finished
+            if (Global.Instance.CurrentGameData.tutorialState == TutorialManager.TutorialStateType.Finished
                 || Globals.Instance.GameManager.TutorialManager.currentStateType > TutorialManager.TutorialStateType.MoveToMain3)
             {
                 UIManager.Instance.offerPopup.ChangeOffer();

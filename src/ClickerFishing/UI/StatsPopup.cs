@@ -77,9 +77,8 @@ namespace ClickerFishing.UI
 
 			this._goldfish.text = Globals.Instance.GameManager.GoldFish.ToString();
 
-			// The "#.##" format prints an empty string for zero values.
-			this._fps.text = Globals.Instance.GameManager.CombinedFishPerSecond.ToString("#.##");
-			this._fpt.text = Globals.Instance.GameManager.FishPerTap.ToString("#.##");
+			this._fps.text = Globals.Instance.GameManager.CombinedFishPerSecond.ToString("0.##");
+			this._fpt.text = Globals.Instance.GameManager.FishPerTap.ToString("0.##");
 			// Stored multipliers are bonuses, so 1 is added before display; a bonus of 0.5 shows
 			// "X1.5".
 			this._lakeMultiplier.text = "X" + (1f + Globals.Instance.GameManager.LakeMultiplier).ToString("#.##");
@@ -169,7 +168,7 @@ namespace ClickerFishing.UI
 			// The sum is not clamped; Image.fillAmount clamps the bar, but the percentage text can
 			// exceed 100%.
 			this._progressBar.fillAmount = filled;
-            this._progressBarPercentage.text = (filled * 100).ToString("#.##") + "%";
+            this._progressBarPercentage.text = (filled * 100).ToString("0.##") + "%";
 		}
     }
 }
