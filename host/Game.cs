@@ -18,6 +18,7 @@ namespace Host
     {
         public const float FrameTime = 0.05f;
         readonly TextWriter output;
+        bool paused;
 
         public Game(string dataPath, TextWriter output)
         {
@@ -79,16 +80,31 @@ namespace Host
             {
                 case "wait":
                     float seconds = float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture);
+                    // A paused application runs no frames; the game reads the wall clock (DateTime.Now), so that much
+                    // real time passes.
+                    if (paused)
+                    {
+                        System.Threading.Thread.Sleep(TimeSpan.FromSeconds(seconds));
+                        break;
+                    }
                     Engine.Run(seconds, Math.Clamp(seconds / 1200, FrameTime, 1f));
                     break;
                 case "tap":
                     Press(UnityEngine.Object.FindObjectsOfType<TapArea>().First(t => t.type == TapArea.AreaType.Main).gameObject);
                     break;
                 case "press":
-                    Press(Find(line.Trim().Substring(6).Trim()));
-                    break;
                 case "drag":
-                    Gesture(Find(arg), Find(words[2]));
+                    GameObject[] named;
+                    try
+                    {
+                        named = words[0] == "press" ? new[] { Find(line.Trim().Substring(6).Trim()) } : new[] { Find(arg), Find(words[2]) };
+                    }
+                    catch (ArgumentException e)
+                    {
+                        output.WriteLine(e.Message);
+                        break;
+                    }
+                    Gesture(named[0], named[^1]);
                     break;
                 case "key":
                     foreach (string key in arg.Split('+').SkipLast(1))
@@ -109,10 +125,12 @@ namespace Host
                     }
                     break;
                 case "pause":
+                    paused = true;
                     Engine.ApplicationPause(true);
                     Engine.ApplicationFocus(false);
                     break;
                 case "resume":
+                    paused = false;
                     Engine.ApplicationPause(false);
                     Engine.ApplicationFocus(true);
                     Engine.Step(FrameTime);

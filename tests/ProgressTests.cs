@@ -101,6 +101,8 @@ public class ProgressTests
 
         Assert.False(worms.Locked);
         Assert.False(worms.perkLockedOverlay.activeSelf);
+        Assert.False(worms.unlockButton.gameObject.activeInHierarchy); // under the hidden overlay
+        game.Execute("press upgradeButtons[1]/perkLockedOverlay/unlockButton"); // no free level
         Assert.Equal(1, Perk(PerkType.WigglierWorms).CurrentLevel);
         Assert.Equal(1.25f, Perk(PerkType.WigglierWorms).GetEffect());
         Assert.Equal(0m, Fish);
@@ -113,15 +115,15 @@ public class ProgressTests
         Game game = PerkView();
         Assert.Equal("Clear 3 more water tiles to unlock", Start.Text("upgradeButtons[2]/perkLockedOverlay/unlockRequirementText"));
 
-        game.Execute("press upgradeButtons[2]/unlockButton");
+        game.Execute("press upgradeButtons[2]/perkLockedOverlay/unlockButton");
         Assert.True(UIManager.Instance.hud.bowl.gameObject.activeSelf); // the bowl holds 22 gold fish
         Shop.GoldFishInBowl = 0;
-        game.Execute("press upgradeButtons[2]/unlockButton");
+        game.Execute("press upgradeButtons[2]/perkLockedOverlay/unlockButton");
         Assert.True(UIManager.Instance.shopPopup.gameObject.activeSelf);
         Assert.True(UIManager.Instance.upgradePanel.upgradeButtons[2].Locked);
 
         Gm.GoldFish = 20; // gold fish bought
-        game.Execute("press upgradeButtons[2]/unlockButton");
+        game.Execute("press upgradeButtons[2]/perkLockedOverlay/unlockButton");
 
         Assert.Equal(5, Gm.GoldFish);
         Assert.False(UIManager.Instance.upgradePanel.upgradeButtons[2].Locked);

@@ -403,6 +403,8 @@ public class ShopServicesTests : IDisposable
         Game game = Start.NewGame(data);
         Assert.True(Shown("parentCanvas/consentPanel"));
         Button accept = Game.Find("acceptButton").GetComponent<Button>();
+        game.Execute("press acceptButton"); // Not ticked yet: nothing.
+        Assert.False(Data.termsAccepted);
         game.Execute("press acceptToggle");
         Assert.True(accept.interactable);
         game.Execute("press acceptToggle");
@@ -412,6 +414,7 @@ public class ShopServicesTests : IDisposable
 
         game.Execute("press TermsOfUsePressed");
         Assert.Contains("OpenURL https://docs.example/terms-of-use", logs);
+        Assert.Contains("<link=https://docs.example/terms-of-use>", Start.Text("descriptionText"));
         game.Execute("press acceptToggle");
         game.Execute("press acceptButton");
         Assert.True(Data.termsAccepted);
