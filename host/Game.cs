@@ -93,18 +93,10 @@ namespace Host
                     Press(UnityEngine.Object.FindObjectsOfType<TapArea>().First(t => t.type == TapArea.AreaType.Main).gameObject);
                     break;
                 case "press":
+                    Press(Find(line.Trim().Substring(6).Trim()));
+                    break;
                 case "drag":
-                    GameObject[] named;
-                    try
-                    {
-                        named = words[0] == "press" ? new[] { Find(line.Trim().Substring(6).Trim()) } : new[] { Find(arg), Find(words[2]) };
-                    }
-                    catch (ArgumentException e)
-                    {
-                        output.WriteLine(e.Message);
-                        break;
-                    }
-                    Gesture(named[0], named[^1]);
+                    Gesture(Find(arg), Find(words[2]));
                     break;
                 case "key":
                     foreach (string key in arg.Split('+').SkipLast(1))

@@ -13,9 +13,16 @@ public static class Program
         string line;
         while ((line = Console.ReadLine()) != null)
         {
-            if (!game.Execute(line))
+            try
             {
-                return 0;
+                if (!game.Execute(line))
+                {
+                    return 0;
+                }
+            }
+            catch (ArgumentException e) // a name that no active object has: said, and the next command runs
+            {
+                Console.WriteLine(e.Message);
             }
         }
         game.Execute("quit");

@@ -101,8 +101,7 @@ public class ProgressTests
 
         Assert.False(worms.Locked);
         Assert.False(worms.perkLockedOverlay.activeSelf);
-        Assert.False(worms.unlockButton.gameObject.activeInHierarchy); // under the hidden overlay
-        game.Execute("press upgradeButtons[1]/perkLockedOverlay/unlockButton"); // no free level
+        Assert.False(worms.unlockButton.gameObject.activeInHierarchy); // under the hidden overlay: no press for a free level
         Assert.Equal(1, Perk(PerkType.WigglierWorms).CurrentLevel);
         Assert.Equal(1.25f, Perk(PerkType.WigglierWorms).GetEffect());
         Assert.Equal(0m, Fish);
