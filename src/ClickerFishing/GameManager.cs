@@ -185,8 +185,8 @@ namespace ClickerFishing
         }
 
         /// <summary>
-        /// The saved fish are counted up over several frames, as AddFish does. Boss and unique-fish data are created here when a save lacks them, so older
-        /// saves load with empty lists.
+        /// The saved fish are counted up over several frames, as AddFish does. Boss and unique-fish
+        /// data are created here when a save lacks them, so older saves load with empty lists.
         /// </summary>
         private void LoadGame()
         {

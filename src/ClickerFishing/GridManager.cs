@@ -600,7 +600,8 @@ namespace ClickerFishing
         //Clears the tile and adds a cost for every next one
         public void PurchaseNewWaterSlot(GridSlot slotToPurchase)
         {
-            // Only a purchase with fish raises the price.
+            // Only a purchase with fish raises the price: a land purchase or starting a gold timer.
+            // Gold clears, paid in goldfish or free at the timer's end, do not.
             var increaseCost = false;
             var createWhirlpool = false;
 
@@ -642,9 +643,6 @@ namespace ClickerFishing
                         GoldSlotSetToClear = null;
                         _goldSlotTimer = 0;
                         Global.Instance.CurrentGameData.lakeData.goldSlotTimer = 0;
-                        // Gold clears skip the price increase below. Only land purchases and
-                        // starting a gold timer raise the next tile price.
-                        increaseCost = false;
 
                         _goldSlotsClearedCount++;
                         Global.Instance.CurrentGameData.goldSlotsTransformed = _goldSlotsClearedCount;
@@ -676,7 +674,6 @@ namespace ClickerFishing
                     
                     GoldSlotSetToClear = null;
                     goldSlotClearing = false;
-                    increaseCost = false;
 
                     _goldSlotsClearedCount++;
                     Global.Instance.CurrentGameData.goldSlotsTransformed = _goldSlotsClearedCount;
