@@ -136,6 +136,14 @@ public class ProgressTests
         Game game = PerkView();
         Assert.False(UIManager.Instance.mainPanel.investingButton.gameObject.activeSelf);
         ClearTileWithWaterBefore(26);
+        // Upgrades refused for want of fish unlock no track.
+        foreach (PerkType type in new[] { PerkType.LowRiskFinvesting, PerkType.MediumRiskFinvesting, PerkType.HighRiskFinvesting })
+        {
+            Globals.Instance.Player.PerkManager.UpgradePerk(Perk(type));
+        }
+        var saved = Global.Instance.CurrentGameData.investingData;
+        Assert.False(Investing.lowRiskUnlocked || Investing.mediumRiskUnlocked || Investing.highRiskUnlocked);
+        Assert.False(saved.lowRiskTrackUnlocked || saved.mediumRiskTrackUnlocked || saved.highRiskTrackUnlocked);
         GiveFish(game, Perk(PerkType.LowRiskFinvesting).CurrentCost);
 
         game.Execute("press upgradeButtons[21]/_purchaseButton");
@@ -144,6 +152,49 @@ public class ProgressTests
         Assert.True(Globals.Instance.Player.Investing.lowRiskUnlocked);
         Assert.False(Globals.Instance.Player.Investing.mediumRiskUnlocked);
         Assert.True(UIManager.Instance.mainPanel.investingButton.gameObject.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void CompletionistAndFishGauntletScaleByMaxedPerksAndToolTypesAndARefusalChangesNothing()
+    {
+        string data = System.IO.Directory.CreateTempSubdirectory().FullName;
+        Game game = Start.Played(data: data);
+        GiveFish(game, Perk(PerkType.Completionist).CurrentCost);
+        Globals.Instance.Player.PerkManager.UpgradePerk(Perk(PerkType.Completionist));
+        game.Execute("quit");
+
+        // Reloaded with no perk maxed, Completionist adds nothing.
+        game = Start.NewGame(data);
+        PerkManager perks = Globals.Instance.Player.PerkManager;
+        Assert.Equal(1, Perk(PerkType.Completionist).CurrentLevel);
+        Assert.Equal(0f, Perk(PerkType.Completionist).GetEffect());
+
+        // Two maxed perks double its level's 5 %; a hook and a trap double the gauntlet's level's 2 %.
+        foreach (PerkType type in new[] { PerkType.HopelessChromantic, PerkType.Lucky })
+        {
+            for (int i = 0; i < 19; i++) Perk(type).Upgrade(false);
+            GiveFish(game, Perk(type).CurrentCost);
+            perks.UpgradePerk(Perk(type));
+        }
+        ClearTile();
+        ClearTile();
+        GiveFish(game, 60);
+        game.Execute("press Main Camera/lakeButton");
+        game.Execute("wait 5");
+        GridSlot[] water = Grid.slots.Cast<GridSlot>().Where(s => s.type == GridManager.SlotType.ShallowWater).ToArray();
+        game.Execute("drag inventory/items[0] " + water[0].name);
+        game.Execute("drag inventory/items[1] " + water[1].name);
+        Perk(PerkType.FishGauntlet).Upgrade(false);
+
+        // Without the fish, upgrades change neither effect, and Fishpocalypse's first level starts nothing.
+        perks.UpgradePerk(Perk(PerkType.Completionist));
+        perks.UpgradePerk(Perk(PerkType.FishGauntlet));
+        perks.UpgradePerk(Perk(PerkType.Fishpocalypse));
+        Assert.Equal(0.1f, Perk(PerkType.Completionist).GetEffect(), 4);
+        Assert.Equal(0.04f, Perk(PerkType.FishGauntlet).GetEffect(), 4);
+        Assert.Equal(0, Perk(PerkType.Fishpocalypse).CurrentLevel);
+        Assert.Throws<System.ArgumentException>(() => Game.Find("fishpocalypseBackground")); // not shown
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -353,7 +353,8 @@ namespace ClickerFishing
         {
             base.Upgrade(payment);
             // The effect is scaled by the number of maxed perks, so with none completed it becomes
-            // zero.
+            // zero. Recomputed first, as a refused upgrade leaves the scaled effect in place.
+            RefreshEffect();
             _currentEffect *= _completedPerks;
             UIButton.UpdateButtonInfo();
         }
@@ -361,6 +362,8 @@ namespace ClickerFishing
         public override void Load(Data.PerkData data)
         {
             base.Load(data);
+            // Scaled as on upgrade; the maxed perks are counted once every perk has loaded.
+            _currentEffect *= _completedPerks;
         }
 
         public override float GetEffect()
@@ -387,6 +390,8 @@ namespace ClickerFishing
         public override void IncreaseChestBonus()
         {
             base.IncreaseChestBonus();
+            // Recomputed first, as the base returns early at the chest bonus cap.
+            RefreshEffect();
             _currentEffect *= _completedPerks;
         }
 
@@ -834,9 +839,10 @@ namespace ClickerFishing
         public override void Upgrade(bool payment = true)
         {
             base.Upgrade(payment);
-            Globals.Instance.Player.Investing.lowRiskUnlocked = true;
-            // Sets both the live flag and the save data so the unlock persists.
-            Global.Instance.CurrentGameData.investingData.lowRiskTrackUnlocked = true;
+            // Set from the level, as on load, so a refused first purchase unlocks nothing; both the
+            // live flag and the save data are set so the unlock persists.
+            Globals.Instance.Player.Investing.lowRiskUnlocked = _currentLevel > 0;
+            Global.Instance.CurrentGameData.investingData.lowRiskTrackUnlocked = _currentLevel > 0;
         }
 
         public override void Load(Data.PerkData data)
@@ -905,8 +911,8 @@ namespace ClickerFishing
         public override void Upgrade(bool payment = true)
         {
             base.Upgrade(payment);
-            Globals.Instance.Player.Investing.mediumRiskUnlocked = true;
-            Global.Instance.CurrentGameData.investingData.mediumRiskTrackUnlocked = true;
+            Globals.Instance.Player.Investing.mediumRiskUnlocked = _currentLevel > 0;
+            Global.Instance.CurrentGameData.investingData.mediumRiskTrackUnlocked = _currentLevel > 0;
         }
 
         public override void Load(Data.PerkData data)
@@ -933,8 +939,8 @@ namespace ClickerFishing
         public override void Upgrade(bool payment = true)
         {
             base.Upgrade(payment);
-            Globals.Instance.Player.Investing.highRiskUnlocked = true;
-            Global.Instance.CurrentGameData.investingData.highRiskTrackUnlocked = true;
+            Globals.Instance.Player.Investing.highRiskUnlocked = _currentLevel > 0;
+            Global.Instance.CurrentGameData.investingData.highRiskTrackUnlocked = _currentLevel > 0;
         }
 
         public override void Load(Data.PerkData data)
@@ -1075,6 +1081,8 @@ namespace ClickerFishing
         public override void Upgrade(bool payment = true)
         {
             base.Upgrade(payment);
+            // Recomputed first, as a refused upgrade leaves the scaled effect in place.
+            RefreshEffect();
             _currentEffect *= Mathf.Max(_uniqueToolCount, 1);
             Globals.Instance.GameManager.UpdateFishPerSecond();
         }
@@ -1088,6 +1096,8 @@ namespace ClickerFishing
         public override void IncreaseChestBonus()
         {
             base.IncreaseChestBonus();
+            // Recomputed first, as the base returns early at the chest bonus cap.
+            RefreshEffect();
             _currentEffect *= Mathf.Max(_uniqueToolCount, 1);
         }
 
@@ -1215,8 +1225,8 @@ namespace ClickerFishing
         public override void Upgrade(bool payment = true)
         {
             // Checked before the base upgrade raises the level, so this start only happens on the
-            // first purchase.
-            if(_currentLevel == 0)
+            // first purchase, and only when it is free or paid for.
+            if(_currentLevel == 0 && (!payment || Globals.Instance.GameManager.GetFishCollected() >= _currentCost))
             {
                 Globals.Instance.Player.PerkManager.StartFishpocalypse();
             }
