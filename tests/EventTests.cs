@@ -96,7 +96,10 @@ public class EventTests
     {
         Game game = Played();
         Events.ActivateTappingEvent(TapType.BigFish);
-        game.Execute("wait 2");
+        game.Execute("wait 0.1");
+        // The head start of 25 is a percentage: the bar starts a quarter full, not caught.
+        Assert.InRange(UnityEngine.Object.FindObjectOfType<BigFishEvent>().progressBar.fillAmount, 0.2f, 0.25f);
+        game.Execute("wait 1.9");
         Assert.True(Events.TappingEventActive);
 
         game.Execute("wait 6");

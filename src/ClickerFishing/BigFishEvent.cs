@@ -92,9 +92,9 @@ namespace ClickerFishing
         {
             Globals.Instance.InputManager.CurrentEvent = this;
             Globals.Instance.InputManager.CurrentEventType = EventManager.TappingEventType.BigFish;
-            // Progress starts from the head start scaled by the perk multiplier; the bar fills at
-            // 1, so a head start of 25 is above 1 unless the multiplier brings it down.
-            progress = headStart * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.Harpoonery);
+            // Progress starts from the head start, a percentage of the bar that fills at 1, scaled
+            // by the perk multiplier: a head start of 25 begins a quarter full.
+            progress = headStart / 100 * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.Harpoonery);
             IsActive = true;
             // The bar shows the new progress on the next Update.
             progressBar.fillAmount = 0;

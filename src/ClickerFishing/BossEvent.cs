@@ -326,8 +326,8 @@ namespace ClickerFishing
 
             BossData data = Global.Instance.CurrentGameData.bossData;
 
-            // BossDataElement is copied from the list; the updated copy is stored only on the
-            // first-catch path.
+            // BossDataElement is a class, so a record found in the list is updated in place; only
+            // a first catch adds one.
             foreach(var temp in data.datas)
             {
                 if(temp.type == bossType)

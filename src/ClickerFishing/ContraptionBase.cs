@@ -61,12 +61,11 @@ namespace ClickerFishing
             get
             {
                 // stat 0 is the level boost
+                // stat 1 is the range in the contraption's direction
 
                 string baseDescription = string.Format(base.FormattedDescription, "<material=\"ContraptionStat\">{0}</material>", "<material=\"ContraptionStat\">{1}</material>");
 
-                // Only placeholder {0} is filled, so a description that keeps {1} would make this
-                // Format throw.
-                string correctedDescription = string.Format(baseDescription, _currentLevelBoost.ToString());
+                string correctedDescription = string.Format(baseDescription, _currentLevelBoost.ToString(), (direction == Direction.Left || direction == Direction.Right ? horizontalRange : verticalRange).ToString());
 
                 return correctedDescription;
             }

@@ -91,9 +91,7 @@ namespace ClickerFishing
             tempFishActive = !tempFishActive;
             if(tempFishActive) //Activate cheats
             {
-                // The (int) cast drops any fraction of the stored rate, so toggling twice loses
-                // it: 2.5 comes back as 2.
-                tempFishPerTap = (int)_fishPerTap;
+                tempFishPerTap = _fishPerTap;
                 _fishPerTap = 100000000000000000000000000m;
             }
             else //deactivate cheats, set fishPerTap to original value

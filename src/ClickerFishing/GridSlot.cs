@@ -721,6 +721,7 @@ namespace ClickerFishing
                 hasContraption = false;
 
                 slotObjectSprite = null;
+                UpdateVisuals();
                 _gridManager.StashSlotData(this);
             }
         }

@@ -533,9 +533,8 @@ namespace ClickerFishing
 
             if (toolHit)
             {
-                // Reads touch 0 with no touch count check, so this throws if no touch is present
-                // while toolHit is still true.
-                if (Input.GetTouch(0).phase == TouchPhase.Ended)
+                // A touch that ends, is canceled or is gone drops the tool.
+                if (Input.touchCount == 0 || Input.GetTouch(0).phase == TouchPhase.Ended || Input.GetTouch(0).phase == TouchPhase.Canceled)
                 {
                     toolHit = false;
 

@@ -90,6 +90,10 @@ namespace ClickerFishing
             UIManager.Instance.hud.fishPerTapMultiplierText.fontMaterial = UIManager.Instance.hud.regularMaterial;
             Globals.Instance.EventManager.TappingEventActive = false;
             Globals.Instance.EventManager.ActiveEventFinished(EventManager.TappingEventType.Rainbow);
+            if (EventStatusChangedEvent != null)
+            {
+                EventStatusChangedEvent(IsActive);
+            }
         }
 
         private void Update()

@@ -134,7 +134,7 @@ namespace ClickerFishing
 
         /// <summary>
         /// Resets a non-deactivated tool to Normal, then marks it Boosted whenever an outside boost
-        /// lifts the active level above its own level.
+        /// lifts the active level above its own level; a deactivated tool stays Deactivated.
         /// </summary>
         public virtual void UpdateStats()
         {
@@ -142,7 +142,7 @@ namespace ClickerFishing
             if (_state != State.Deactivated)
                 _state = State.Normal;
 
-            if (_currentLevel < _activeLevel)
+            if (_state != State.Deactivated && _currentLevel < _activeLevel)
             {
                 _state = State.Boosted;
             }
