@@ -37,7 +37,7 @@ public static class AppsFlyerHelper
         Dictionary<string, string> eventValue = new Dictionary<string, string>();
         eventValue.Add("af_content_id", args.purchasedProduct.definition.id);
         eventValue.Add("af_content_type", category);
-        eventValue.Add("af_revenue", args.purchasedProduct.metadata.localizedPrice.ToString());
+        eventValue.Add("af_revenue", args.purchasedProduct.metadata.localizedPrice.ToString(System.Globalization.CultureInfo.InvariantCulture));
         eventValue.Add("af_currency", args.purchasedProduct.metadata.isoCurrencyCode);
         eventValue.Add("af_quantity", "1");
         AppsFlyer.trackRichEvent(eventName, eventValue);

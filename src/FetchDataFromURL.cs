@@ -35,5 +35,6 @@ public class FetchDataFromURL : MonoBehaviour
         {
             callBack(false);
         }
+        w.Dispose();
     }
 }

@@ -83,6 +83,7 @@ public class MainViewTests
         Assert.Equal("1.23M", Start.Text("fishCollectedText"));
         Assert.Equal("999", NumberFormatter.FormatNumber(999m));
         Assert.Equal("98.76B", NumberFormatter.FormatNumber(98765432109m));
+        Assert.Equal(("1.23B", "1.50T"), (NumberFormatter.FormatNumber(1234567890f), NumberFormatter.FormatNumber(1.5e12f)));
         Assert.Equal("1d 2h 3m 4s", NumberFormatter.FormatTimeLeft(93784, 4));
         Assert.Equal("2m 5s", NumberFormatter.FormatTimeLeft(125, 2));
         Assert.Equal("-", NumberFormatter.FormatTimeLeft(0.5f));

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -40,11 +41,14 @@ public class ShopServicesTests : IDisposable
         Assert.Empty(AppsFlyer.Events);
 
         StandInStore.ApproveNextPurchase = true;
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a comma decimal
         game.Execute("press goldfishHolder/elements[1]/PurchasePressed");
+        CultureInfo.CurrentCulture = culture;
         Assert.Equal(150, GM.GoldFish);
         Assert.Equal(1, Data.shopData.inAppPurchases);
         var purchase = AppsFlyer.Events.Single();
-        Assert.Equal(("af_purchase", "goldfish_tier2", "goldfish"), (purchase.name, purchase.values["af_content_id"], purchase.values["af_content_type"]));
+        Assert.Equal(("af_purchase", "goldfish_tier2", "goldfish", "1.99"), (purchase.name, purchase.values["af_content_id"], purchase.values["af_content_type"], purchase.values["af_revenue"]));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -291,6 +295,31 @@ public class ShopServicesTests : IDisposable
         Assert.InRange(GM.GetFishCollected() - fish, 2 * gained, 2 * gained + 4);
         Assert.False(Shown("fishGainedWhileAwayPopup/adButton") );
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AFocusGainWithNoPauseBeforeItPaysNothing()
+    {
+        Game game = Start.NewGame();
+        Globals.Instance.Player.ContraptionManager.CombinedFPS = 2;
+        decimal fish = GM.GetFishCollected();
+        game.Execute("resume");
+        Assert.Equal(fish, GM.GetFishCollected());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ScaledIdleGainsPayTheRainAndPlainSecondsPastTheFirstHourOnceAtTheHourScale()
+    {
+        Start.NewGame();
+        Globals.Instance.Player.ContraptionManager.CombinedFPS = 2; // 4 fish a second in rain
+        decimal scale = (decimal)(1 / Mathf.Pow(2, 0.75f));
+        // Two hours away, half an hour of it rain: the second hour is all plain.
+        Data.eventData.rainDuration = 1800;
+        Assert.Equal(1800 * 4 + 1800 * 2 + 3600 * 2 * scale, TimePassedChecker.CalculateIdleFishGained(TimeSpan.FromHours(2)));
+        // An hour and a half of rain: the second hour has half an hour of each.
+        Data.eventData.rainDuration = 5400;
+        Assert.Equal(3600 * 4 + (1800 * 4 + 1800 * 2) * scale, TimePassedChecker.CalculateIdleFishGained(TimeSpan.FromHours(2)));
     }
 
     [Fact]

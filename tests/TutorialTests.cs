@@ -164,4 +164,16 @@ public class TutorialTests
         Assert.Equal(TutorialStateType.TimeSkip, State);
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void TheTimeSkipStepEndsAtOnceWhenTimeSkipAndSparklingWaterWereIntroducedBefore()
+    {
+        string data = Directory.CreateTempSubdirectory().FullName;
+        Game game = Start.Played(TutorialStateType.TimeSkip, data);
+        (Tutorial.TimeSkipIntroduced, Tutorial.SparklingIntroduced) = (true, true);
+        game.Execute("quit");
+        Start.NewGame(data).Execute("wait 0.2");
+        Assert.NotEqual(TutorialStateType.TimeSkip, State);
+        Assert.Empty(Engine.Exceptions);
+    }
 }

@@ -59,9 +59,9 @@ namespace ClickerFishing.Pooling
             Deactivate(obj);
         }
 
-        protected T AddItemToPool(bool activate)
+        protected T AddItemToPool(bool activate, T prefab = null)
         {
-            T obj = Instantiate(_objectPrefab, _objectParent);
+            T obj = Instantiate(prefab != null ? prefab : _objectPrefab, _objectParent);
             _pool.Add(obj);
             _isActive.Add(activate);
             Deactivate(obj);

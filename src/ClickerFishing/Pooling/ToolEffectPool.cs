@@ -36,7 +36,7 @@ namespace ClickerFishing.Pooling
             }
             if (pooledObject == null && _shouldGrow)
             {
-                pooledObject = AddItemToPool(true);
+                pooledObject = AddItemToPool(true, type == ToolBase.Tool.Amplifier ? _amplifierEffectPrefab : type == ToolBase.Tool.Humidifier ? _humidifierEffectPrefab : _objectPrefab);
             }
 
             return pooledObject;

@@ -5,7 +5,7 @@ namespace ClickerFishing.Systems
 {
     public class BackgroundManager : MonoBehaviour
     {
-        private DateTime _dateTimeWhenPaused;
+        private DateTime _dateTimeWhenPaused = DateTime.Now;
         private bool _showFishGainedWhilePaused = false;
 
         private float _autoSaveTimer = 0f;
@@ -33,7 +33,7 @@ namespace ClickerFishing.Systems
 
         private void AutoSave()
         {
-            if (Time.time - _eventTime >= _autoSaveTimer)
+            if (savingEnabled && Time.time - _eventTime >= _autoSaveTimer)
             {
                 Debug.Log("Autosaved");
                 Global.Instance.SaveManager.Save(Global.Instance.CurrentGameData, "GameData");

@@ -124,22 +124,22 @@ namespace ClickerFishing.Systems
 		}
 
 		/// <summary>
-		/// Same layout as the decimal version; the digit count comes from FloorToInt, so floats
-		/// above int range do not fit this count.
+		/// Same layout as the decimal version; the digits are read from the whole part written out
+		/// in full, never in exponent form.
 		/// </summary>
 		public static string FormatNumber(float number)
 		{
 			string returnString = string.Empty;
-			int num = Mathf.FloorToInt(number);
-			int digits = num.ToString().Length;
+			float num = Mathf.Floor(number);
+			int digits = num.ToString("F0").Length;
 			int imporantFigures = 0;
 
 			if (number >= 1000)
 			{
 				imporantFigures = GetImportantFigureCount(digits); // Get the amount of digits before decimal places.
 
-				string firstPart = number.ToString().Substring(0, imporantFigures);
-				string secondPart = number.ToString().Substring(imporantFigures, 2);
+				string firstPart = num.ToString("F0").Substring(0, imporantFigures);
+				string secondPart = num.ToString("F0").Substring(imporantFigures, 2);
 				string suffix = Language.Get(GetSuffix(number));
 
 				returnString = firstPart + "." + secondPart + suffix;
@@ -220,9 +220,10 @@ namespace ClickerFishing.Systems
 			
 			if (number >= divider)
 			{
-				while (number >= divider)
+				// Past 10^18 the next divider would overflow, so it stops at long's maximum.
+				while (divider != long.MaxValue && number >= divider)
 				{
-					divider *= 1000;
+					divider = divider > long.MaxValue / 1000 ? long.MaxValue : divider * 1000;
 					suffixIndex++;
 				}
 			}

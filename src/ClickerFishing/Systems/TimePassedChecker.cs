@@ -201,7 +201,7 @@ namespace ClickerFishing.Systems
 
 						//##### time after 1 hour
 						durationRemaining = Mathf.Max(durationRemaining-3600, 0);
-						time = (float)timeSpan.TotalSeconds - Mathf.Max(3600 - durationRemaining, 0);
+						time = (float)timeSpan.TotalSeconds - 3600 - durationRemaining;
 
 
 						if (durationRemaining > 0)
@@ -215,9 +215,7 @@ namespace ClickerFishing.Systems
 						Globals.Instance.GameManager.UpdateFishPerSecond();
 						fishGainedAfter += decimal.Round(Globals.Instance.GameManager.CombinedFishPerSecond * (decimal)time);
 
-						// This divisor uses elapsed seconds minus one, not hours as in the
-						// all-rain branch above.
-						float percentTime = (float)timeSpan.TotalSeconds-1f;
+						float percentTime = (float)timeSpan.TotalSeconds / 3600f;
 						fishGainedAfter *= (decimal)(1 / Mathf.Pow(percentTime, 0.75f));
 						return fishGainedAfter+fishGained;
 					}

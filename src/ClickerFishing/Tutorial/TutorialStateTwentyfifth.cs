@@ -38,6 +38,7 @@ namespace ClickerFishing.Tutorial
         {
             tutorialTextBox = Instantiate(tutorialManager.textPanel, UIManager.Instance.transform).GetComponent<TutorialPopup>();
             tutorialTextBox.Open(Language.Get(messageLocalizationKey), Language.Get(titleLocalizationKey));
+            Systems.Globals.Instance.GridManager.DeepWaterCreatedEvent -= DeepWaterCreated;
             tutorialTextBox.PopupClosedEvent += new TutorialPopup.PopupClosed(StateCompleted);
         }
         private void StateCompleted()

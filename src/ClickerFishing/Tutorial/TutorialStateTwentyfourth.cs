@@ -60,6 +60,9 @@ namespace ClickerFishing.Tutorial
             {
                 deepWaterDone = true;
             }
+
+            // Both intros may already be done, so the step can be complete from the start.
+            CheckObjectives();
         }
 
         private void DeepWaterCreated()

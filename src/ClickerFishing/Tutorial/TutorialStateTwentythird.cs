@@ -53,6 +53,7 @@ namespace ClickerFishing.Tutorial
         protected override void OnDisable()
         {
             Globals.Instance.GridManager.GoldSlotClearedEvent -= GoldSlotCleared;
+            Globals.Instance.GridManager.SlotClearedEvent -= SlotCleared;
 
             base.OnDisable();
         }

@@ -42,7 +42,7 @@ namespace ClickerFishing.Systems.SaveLoad
             using(MemoryStream memoryStream = new MemoryStream())
             {
                 serializer.Serialize(memoryStream, objectToSave);
-                File.WriteAllBytes(GetSaveFilePath(fileName), memoryStream.GetBuffer());
+                File.WriteAllBytes(GetSaveFilePath(fileName), memoryStream.ToArray());
             }
         }
     }

@@ -33,7 +33,8 @@ namespace ClickerFishing.Systems.States
         {
             Destroy(currentStateObj);
 
-            currentStateObj = Instantiate(new GameObject("State"), gameObject.transform);
+            currentStateObj = new GameObject("State");
+            currentStateObj.transform.SetParent(gameObject.transform, false);
 
             if (targetState == StateType.InGame)
             {
