@@ -88,6 +88,7 @@ namespace ClickerFishing.Tutorial
             // Removes every handler that Start or later callbacks may have added, including ones
             // never added.
             Globals.Instance.GridManager.GoldSlotClearedEvent -= GoldSlotCleared;
+            Globals.Instance.GridManager.SlotClearedEvent -= SlotCleared;
 
             UIManager.Instance.shopPopup.ShopOpenedEvent -= PanelOpened;
 
