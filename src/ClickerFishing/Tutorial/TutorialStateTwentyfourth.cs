@@ -60,6 +60,9 @@ namespace ClickerFishing.Tutorial
             {
                 deepWaterDone = true;
             }
+
+            // Both intros may already be done, so the step can be complete from the start.
+            CheckObjectives();
         }
 
         private void DeepWaterCreated()
@@ -85,6 +88,7 @@ namespace ClickerFishing.Tutorial
             // Removes every handler that Start or later callbacks may have added, including ones
             // never added.
             Globals.Instance.GridManager.GoldSlotClearedEvent -= GoldSlotCleared;
+            Globals.Instance.GridManager.SlotClearedEvent -= SlotCleared;
 
             UIManager.Instance.shopPopup.ShopOpenedEvent -= PanelOpened;
 
