@@ -151,6 +151,24 @@ public class LakeGridTests
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Fact]
+    public void ADiscountedItemChargesThePriceItShows()
+    {
+        Game game = Lake(fish: 45);
+        GridSlot land = Slots(GridManager.SlotType.Land)[0];
+        Clear(game, land);
+        for (int i = 0; i < 5; i++)
+        {
+            Globals.Instance.Player.PerkManager.GetPlayerPerkByType(PerkBase.PerkType.FishyDeals).Upgrade(false); // -10 %
+        }
+        Game.Find("inventory/items[1]").GetComponent<InventoryItem>().UpdateInfo(); // the trap's 50 becomes 45
+
+        game.Execute("drag inventory/items[1] " + land.name);
+        Assert.IsType<FishTrap>(land.tool);
+        Assert.Equal(0, Held());
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // The clip of the pooled sound source that started last.
     static string LastSound() => Object.FindObjectsOfType<AudioSourceHelper>().Select(h => h.GetComponent<AudioSource>()).Where(a => a.isPlaying).Last().clip.name;
 

@@ -109,6 +109,22 @@ public class ProgressTests
     }
 
     [Fact]
+    public void PerksAreOnOfferWhileAnyOneIsAffordable()
+    {
+        Game game = PerkView();
+        for (int i = 0; i < 3; i++)
+        {
+            Perk(PerkType.Autorod).Upgrade(false); // the first perk, now dearer than the worms
+        }
+        ClearTileWithWaterBefore(0); // unlocks the worms
+        GiveFish(game, 150); // the worms' price
+
+        Assert.True(Perk(PerkType.Autorod).CurrentCost > Gm.GetFishCollected());
+        Assert.True(UIManager.Instance.upgradePanel.CheckIfPerksAvailable());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void UnlockingEarlyCostsFiveGoldFishATileElseOpensTheBowlOrTheShop()
     {
         Game game = PerkView();
@@ -311,6 +327,7 @@ public class ProgressTests
         Assert.Equal(60m, Fish);
 
         GiveFish(game, 240);
+        ((RectTransform)Game.Find("baseTransform").transform).sizeDelta = new Vector2(300, 200); // the graph's size
         game.Execute("press deposit");
         Assert.True(Investing.Invested);
         Assert.Equal(200m, Fish);
@@ -323,6 +340,8 @@ public class ProgressTests
         Assert.NotEqual(100m, Investing.lowRiskTrack.GetCurrentValue());
         Assert.NotEqual("+0.00%", Start.Text("lowRiskChangeText"));
         Assert.True(line.positionCount > points);
+        // The level's limit, a 2 % change, would reach the graph's top: the last change is drawn at its share of it.
+        Assert.Equal(Investing.lowRiskTrack.GetCurrentChange() / 2 * 200, line.GetPosition(line.positionCount - 1).y, 3);
         decimal value = Investing.GetTotalValue();
 
         game.Execute("press deposit");

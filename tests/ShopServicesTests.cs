@@ -452,6 +452,23 @@ public class ShopServicesTests : IDisposable
     }
 
     [Fact]
+    public void TheRateMePromptOverAnotherPopupLeavesThatOneCurrentWhenClosed()
+    {
+        Game game = Start.Played();
+        game.Execute("press settingsButton");
+        Popup settings = UIManager.Instance.CurrentOpenPopup;
+        Assert.IsType<SettingsPanel>(settings);
+        GM.AddFish(1_001_000);
+        game.Execute("wait 3");
+        Assert.True(UIManager.Instance.rateMePopup.isActiveAndEnabled);
+
+        game.Execute("press rateMePopup/Close");
+        Assert.False(UIManager.Instance.rateMePopup.isActiveAndEnabled);
+        Assert.Same(settings, UIManager.Instance.CurrentOpenPopup);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void ThePromoButtonFollowsTheFetchedFlagAndItsPopupPaysTenGoldFishOnce()
     {
         var logs = new System.Collections.Generic.List<string>();

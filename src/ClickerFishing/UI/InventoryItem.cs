@@ -77,12 +77,13 @@ namespace ClickerFishing.UI
         }
 
         /// <summary>
-        /// Applies the FishyDeals multiplier to the current cost and rounds it; calling this twice
-        /// applies the multiplier twice, e.g. 100 with 0.9 gives 90, then 81.
+        /// Applies the FishyDeals multiplier to the current cost, rounds it and shows it; calling
+        /// this twice applies the multiplier twice, e.g. 100 with 0.9 gives 90, then 81.
         /// </summary>
         public void UpdateInfo()
         {
             _toolCost = Mathf.RoundToInt(_toolCost * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.FishyDeals));
+            _costText.text = NumberFormatter.FormatNumber((decimal)_toolCost);
         }
 
         /// <summary>
@@ -212,11 +213,11 @@ namespace ClickerFishing.UI
                             if (!tile.hasContraption)
                             {
                                 // Only shallow or deep water without a contraption gets a new
-                                // tool; the charge is the tool's baseCost, not the
-                                // FishyDeals-adjusted _toolCost.
+                                // tool; the charge is the FishyDeals-adjusted _toolCost that
+                                // the drag was checked against.
                                 ToolBase contraption = _contraptionManager.CreateTool(toolType, tile);
                                 _gridManager.PlaceContraptionToSlot(tile, contraption);
-                                Globals.Instance.GameManager.DecreaseFishCollected((decimal)contraption.baseCost);
+                                Globals.Instance.GameManager.DecreaseFishCollected((decimal)_toolCost);
                                 
                                 //Play SFX
                                 AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();

@@ -45,11 +45,12 @@ namespace ClickerFishing.UI
 
             _cellWidth = width;
 
-            // Simplifies to 1 / max, so a value equal to max maps to a height of one unit; e.g.
-            // max 4 gives 0.25. A max of 0 divides by zero.
-            _scaleValueLow = height / ( height * ( maxValues[ 0 ] + 1 ) - height );
-            _scaleValueMedium = height / ( height * ( maxValues[ 1 ] + 1 ) - height );
-            _scaleValueHigh = height / ( height * ( maxValues[ 2 ] + 1 ) - height );
+            // The values drawn are changes in percent, so the max multiplier is turned into percent
+            // and a change equal to it maps to the graph height; e.g. max 0.02 (2 %) on a graph
+            // 200 high gives 100. A max of 0 divides by zero.
+            _scaleValueLow = height / ( maxValues[ 0 ] * 100 );
+            _scaleValueMedium = height / ( maxValues[ 1 ] * 100 );
+            _scaleValueHigh = height / ( maxValues[ 2 ] * 100 );
 
             _currentIndex = 0;
         }

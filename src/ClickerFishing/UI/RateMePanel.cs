@@ -15,6 +15,17 @@ namespace ClickerFishing.UI
         public TextMeshProUGUI buttonText;
 
         public float closeDelay = 0.5f;
+        private float _closeDelayTime;
+
+        void Awake()
+        {
+            _closeDelayTime = closeDelay;
+        }
+
+        void OnEnable()
+        {
+            closeDelay = _closeDelayTime;
+        }
 
         void Update()
         {
@@ -28,7 +39,10 @@ namespace ClickerFishing.UI
             if (!this.gameObject.activeInHierarchy || closeDelay > 0)
                 return;
 
-            base.Close();
+            // The popup slot is cleared only when this panel holds it; when another popup was
+            // current at opening, that one stays registered.
+            if (UIManager.Instance.CurrentOpenPopup == this)
+                base.Close();
 
             var audioSource = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
             audioSource.gameObject.SetActive(true);

@@ -68,7 +68,7 @@ namespace ClickerFishing.UI
 
         private void Awake()
         {
-            if (_instance != this)
+            if (Instance != this)
             {
                 Destroy(this);
             }

@@ -165,6 +165,8 @@ namespace ClickerFishing.UI
                 this._purchaseButton.gameObject.SetActive(true);
             }
             // Unlock removes this handler, so further cleared slots no longer re-check the lock.
+            // Each reset initializes the button again, so an earlier subscription is removed first.
+            Globals.Instance.GridManager.SlotClearedEvent -= CheckLocked;
             Globals.Instance.GridManager.SlotClearedEvent += CheckLocked;
 
             this.buyingMultiplier.text = Language.Get("Perk_Upgrade_Button");

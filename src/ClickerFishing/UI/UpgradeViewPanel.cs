@@ -38,7 +38,9 @@ namespace ClickerFishing.UI
 				upgradeButtons.Add(buttons[i]);
 			}
 
-			// Subscribe to slot cleared method to test what perks need unlocking.
+			// Subscribe to slot cleared method to test what perks need unlocking; a reset calls
+			// this again, so the earlier subscription is removed first.
+			Globals.Instance.GridManager.SlotClearedEvent -= OpenNextPerkButton;
 			Globals.Instance.GridManager.SlotClearedEvent += OpenNextPerkButton;
 		}
 
@@ -139,7 +141,7 @@ namespace ClickerFishing.UI
 		}
 
 		/// <summary>
-		/// Only the first button in the list is tested before the loop returns.
+		/// Every button in the list is tested until one is affordable.
 		/// </summary>
 		public bool CheckIfPerksAvailable()
 		{
@@ -149,9 +151,9 @@ namespace ClickerFishing.UI
 				{
 					return true; // Perks are available, quit function
 				}
-				else // We don't have enough fish, end the loop
+				else // We don't have enough fish, try the next perk
 				{
-					return false;
+					continue;
 				}
 			}
 

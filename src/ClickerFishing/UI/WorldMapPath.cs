@@ -71,7 +71,7 @@ namespace ClickerFishing.UI
 
             _pathPoints = new List<Vector3>();
 
-            _pathPoints.Add(pathStart.position);
+            _pathPoints.Add(transform.InverseTransformPoint(pathStart.position));
             _pathPoints.Add(transform.InverseTransformPoint(pathTarget.position));
 
             _lineRenderer.material = canTravel ? canTravelMaterial : cantTravelMaterial;
