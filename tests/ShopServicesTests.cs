@@ -237,8 +237,13 @@ public class ShopServicesTests : IDisposable
         Assert.False(ShopPopup.rainLoadingImage.gameObject.activeSelf);
         game.Execute("press rainAdButton"); // No ad ready: nothing.
         Assert.False(Globals.Instance.EventManager.rainEvent.IsActive);
+        game.Execute("press closeButton");
+        game.Execute("press shopButton");
+        game.Execute("press closeButton"); // closed while it waits for an ad
 
         Advertisement.TestReady = true;
+        game.Execute("press shopButton");
+        Assert.False(ShopPopup.WaitingForAd || ShopPopup.rainLoadingImage.gameObject.activeSelf);
         Advertisement.TestFinishNextShow = true;
         game.Execute("press rainAdButton");
         Assert.True(Globals.Instance.EventManager.rainEvent.IsActive);

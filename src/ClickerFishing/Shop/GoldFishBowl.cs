@@ -60,6 +60,9 @@ namespace ClickerFishing.Shop
                 tier2sprite.SetActive(true);
                 tier3sprite.SetActive(true);
                 tier4sprite.SetActive(true);
+                tier0Glow.SetActive(false);
+                tier1Glow.SetActive(false);
+                tier2Glow.SetActive(false);
                 tier3Glow.SetActive(true);
             }
             else if (Shop.GoldFishInBowl >= tier2threshold)
@@ -68,6 +71,8 @@ namespace ClickerFishing.Shop
                 tier2sprite.SetActive(true);
                 tier3sprite.SetActive(true);
                 tier4sprite.SetActive(false);
+                tier0Glow.SetActive(false);
+                tier1Glow.SetActive(false);
                 tier2Glow.SetActive(true);
                 tier3Glow.SetActive(false);
             }
@@ -77,6 +82,7 @@ namespace ClickerFishing.Shop
                 tier2sprite.SetActive(true);
                 tier3sprite.SetActive(false);
                 tier4sprite.SetActive(false);
+                tier0Glow.SetActive(false);
                 tier1Glow.SetActive(true);
                 tier2Glow.SetActive(false);
                 tier3Glow.SetActive(false);

@@ -15,8 +15,7 @@ namespace ClickerFishing.UI
             // A pooled audio source is taken and activated for each open and close sound.
             AudioSource source = Systems.Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
             source.gameObject.SetActive(true);
-            // Close plays the same ButtonOpen sound as Open.
-            Systems.Globals.Instance.AudioManager.PlayAudio(source, Audio.AudioManager.SFXType.ButtonOpen, false);
+            Systems.Globals.Instance.AudioManager.PlayAudio(source, Audio.AudioManager.SFXType.ButtonClose, false);
             gameObject.SetActive(false);
         }
 

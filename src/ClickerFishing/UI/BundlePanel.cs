@@ -52,8 +52,8 @@ namespace ClickerFishing.UI
 
         public override void Close()
         {
-            // Because of closeDelay, Close from the catch below or from the purchase callback is
-            // skipped during the first half second.
+            // Because of closeDelay, Close from the purchase callback is skipped during the first
+            // half second; the catch in Open clears the delay before it closes.
             if (!gameObject.activeInHierarchy || closeDelay > 0)
                 return;
 
@@ -142,6 +142,7 @@ namespace ClickerFishing.UI
             catch (System.Exception e)
             {
                 Debug.LogError(e.Message);
+                closeDelay = 0;
                 Close();
             }
         }

@@ -58,12 +58,12 @@ namespace ClickerFishing.UI
 
         public void TermsOfUsePressed()
         {
-            Application.OpenURL("https://docs.example/terms-of-use");
+            Application.OpenURL(termsOfUseURL);
         }
 
         public void PrivayPolicyPressed()
         {
-            Application.OpenURL("https://docs.example/privacy-policy");
+            Application.OpenURL(privacyPolicyURL);
         }
     }
 }

@@ -104,7 +104,7 @@ namespace ClickerFishing.UI
             if (tool.CurrentState == ToolBase.State.Boosted) {
                 contraptionLevel.color = boostedLevelColor;
             } else if (tool.CurrentState != ToolBase.State.Deactivated) {
-                contraptionLevel.color = Color.white;
+                contraptionLevel.color = normalLevelColor;
             }
 
             contraptionLevel.text = string.Format("<sprite=\"iconsUI\" name=\"lvl\">{0}", selectedTool.ActiveLevel.ToString());

@@ -88,10 +88,10 @@ namespace ClickerFishing.UI
             {
                 //check if the app is installed or not
                 launchIntent = packageManager.Call<AndroidJavaObject>("getLaunchIntentForPackage", bundleId);
-                Systems.Globals.Instance.FrameworkBindings.Analytics.IdleAnimalsOpened(true, Systems.Global.Instance.CurrentGameData.landsTransformed);
 
                 //attempt open the app
                ca.Call("startActivity", launchIntent);
+                Systems.Globals.Instance.FrameworkBindings.Analytics.IdleAnimalsOpened(true, Systems.Global.Instance.CurrentGameData.landsTransformed);
             }
             catch (System.Exception ex)
             {

@@ -42,8 +42,10 @@ namespace ClickerFishing.UI
         void OnDisable()
         {
             // Stops the ad wait and auto-play coroutines when hidden, so they do not resume on the
-            // next open with stale state.
+            // next open with stale state; the wait's flag and loading icon are reset with them.
             StopAllCoroutines();
+            WaitingForAd = false;
+            ShowLoadingIcon(false);
         }
 
         public override void Open()
@@ -183,7 +185,7 @@ namespace ClickerFishing.UI
             // Ends when an ad becomes ready or after adWaitTimeoutLimit seconds.
             yield return new WaitUntil(() => ClickerFishing.Systems.Global.Instance.AdManager.Ads.CanShowRewarded || Time.time - startTime > ClickerFishing.Systems.Global.Instance.AdManager.adWaitTimeoutLimit);
             WaitingForAd = false;
-            ShowAdButton(ClickerFishing.Systems.Global.Instance.AdManager.Ads.CanShowRewarded);
+            ShowAdButton(ClickerFishing.Systems.Global.Instance.AdManager.Ads.CanShowRewarded && _adBonus > 0);
             ShowLoadingIcon(false);
         }
 

@@ -101,13 +101,13 @@ namespace ClickerFishing.UI
         public void FpsPulse(Color color)
         {
             DOTween.Complete(fishPerSecText.transform);
-            DOTween.Complete(fishPerSecText.color);
+            DOTween.Complete(fishPerSecText);
             
             fishPerSecText.transform.DOPunchScale(Vector3.one * .8f, .5f, 3, 1f).SetEase(Ease.InOutElastic);
-            DOTween.To(() => fishPerSecText.color, x => fishPerSecText.color = x, color, .25f).OnComplete(
+            DOTween.To(() => fishPerSecText.color, x => fishPerSecText.color = x, color, .25f).SetId(fishPerSecText).OnComplete(
                 () =>
                 {
-                    DOTween.To(() => fishPerSecText.color, x => fishPerSecText.color = x, Color.white, .25f);
+                    DOTween.To(() => fishPerSecText.color, x => fishPerSecText.color = x, Color.white, .25f).SetId(fishPerSecText);
                 });
         }
         
@@ -117,13 +117,13 @@ namespace ClickerFishing.UI
         public void FptPulse(Color color)
         {
             DOTween.Complete(fishPerTapText.transform);
-            DOTween.Complete(fishPerTapText.color);
+            DOTween.Complete(fishPerTapText);
             
             fishPerTapText.transform.DOPunchScale(Vector3.one * .8f, .5f, 3, 1f).SetEase(Ease.InOutElastic);
-            DOTween.To(() => fishPerTapText.color, x => fishPerTapText.color = x, color, .25f).OnComplete(
+            DOTween.To(() => fishPerTapText.color, x => fishPerTapText.color = x, color, .25f).SetId(fishPerTapText).OnComplete(
                 () =>
                 {
-                    DOTween.To(() => fishPerTapText.color, x => fishPerTapText.color = x, Color.white, .25f);
+                    DOTween.To(() => fishPerTapText.color, x => fishPerTapText.color = x, Color.white, .25f).SetId(fishPerTapText);
                 });
         }
         

@@ -111,6 +111,9 @@ namespace ClickerFishing.UI
             navigationTween?.Kill();
             loadingTween?.Kill(true);
             gameObject.SetActive(false);
+            // Deactivating stopped any ad wait, so it is ended here; Open starts another.
+            WaitingForAd = false;
+            ChangeAdButtonSprites(false);
             // Resets the scroll to the top so the next open starts at the first section.
             content.anchoredPosition = new Vector2(content.anchoredPosition.x,0);
 
@@ -133,7 +136,7 @@ namespace ClickerFishing.UI
 
         /// <summary>
         /// Sets WaitingForAd for the whole wait; SetAutoPlayAd blocks on this flag, so it must be
-        /// cleared on both the ready and timeout exits.
+        /// cleared on both the ready and timeout exits, and by Close, which stops it.
         /// </summary>
         private IEnumerator WaitForAdRoutine()
         {

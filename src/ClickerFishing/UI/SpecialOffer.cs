@@ -145,9 +145,7 @@ namespace ClickerFishing.UI
 
 				this.fishGain *= (decimal)(seconds * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.TimeWaves));;
 
-				// Unlike UpdateInfo, this refresh writes the number without the fish sprite
-				// prefix.
-				this.fishAmount.text = NumberFormatter.FormatNumber(this.fishGain);
+				this.fishAmount.text = "<sprite=\"IconsUI\" name=\"fish02\">" + NumberFormatter.FormatNumber(this.fishGain);
 				}
 				catch(OverflowException ex)
 				{
