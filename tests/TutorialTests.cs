@@ -73,7 +73,16 @@ public class TutorialTests
         game.Execute("wait 0.1");
         Assert.Equal(Language.Get("Tutorial_Description_05"), Box);
 
-        Play(game, "key Space", "drag inventory/items[0] " + land.name);
+        // Selecting the item opens its info panel, and the finger points at that panel's close button.
+        ContraptionInfoPanel info = UIManager.Instance.contraptionPanel.contraptionInfoPanel;
+        info.closeButton.transform.position = new Vector3(4, 4, 0);
+        Play(game, "key Space", "press inventory/items[0]");
+        Assert.True(info.gameObject.activeSelf);
+        Assert.True(Vector3.Distance(Tutorial.fingerSprite.holder.position, info.closeButton.transform.position) < 0.5f);
+        game.Execute("press contraptionInfoPanel/closeButton");
+        Assert.False(info.gameObject.activeSelf);
+
+        game.Execute("drag inventory/items[0] " + land.name);
         Assert.Equal(TutorialStateType.MoveToMain1, State);
         Assert.Equal(TutorialStateType.MoveToMain1, Global.Instance.CurrentGameData.tutorialState);
         Assert.Empty(Engine.Exceptions);

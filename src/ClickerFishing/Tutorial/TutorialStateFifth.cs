@@ -63,7 +63,7 @@ namespace ClickerFishing.Tutorial
 
             tutorialManager.fingerSprite.StopAllCoroutines();
             tutorialManager.fingerSprite.PointAtTransform(
-                UIManager.Instance.contraptionPanel.landTileInfoWindow.closeButton.transform, FingerSpriteMover.PointingDirection.Down);
+                UIManager.Instance.contraptionPanel.contraptionInfoPanel.closeButton.transform, FingerSpriteMover.PointingDirection.Down);
         }
 
         /// <summary>

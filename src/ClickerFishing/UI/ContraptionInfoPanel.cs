@@ -22,6 +22,7 @@ namespace ClickerFishing.UI
         public TextMeshProUGUI toolDescription;
 
         public Image toolIcon;
+        public Button closeButton;
 
         private ToolBase.Tool _currentToolType;
 
