@@ -1224,13 +1224,14 @@ namespace ClickerFishing
 
         public override void Upgrade(bool payment = true)
         {
-            // Checked before the base upgrade raises the level, so this start only happens on the
-            // first purchase, and only when it is free or paid for.
-            if(_currentLevel == 0 && (!payment || Globals.Instance.GameManager.GetFishCollected() >= _currentCost))
+            // Read before the base upgrade raises the level, so this start only happens when the
+            // first level is bought; a refused upgrade leaves the level at 0.
+            bool firstLevel = _currentLevel == 0;
+            base.Upgrade(payment);
+            if(firstLevel && _currentLevel > 0)
             {
                 Globals.Instance.Player.PerkManager.StartFishpocalypse();
             }
-            base.Upgrade(payment);
             // Read after the base upgrade so the multiplier uses the new effect.
             Globals.Instance.GameManager.AscensionMultiplier = Globals.Instance.Ascension.baseAscensionMultiplier * _currentEffect;
         }

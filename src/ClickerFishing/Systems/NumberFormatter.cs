@@ -130,16 +130,16 @@ namespace ClickerFishing.Systems
 		public static string FormatNumber(float number)
 		{
 			string returnString = string.Empty;
-			float num = Mathf.Floor(number);
-			int digits = num.ToString("F0").Length;
+			string whole = Mathf.Floor(number).ToString("F0");
+			int digits = whole.Length;
 			int imporantFigures = 0;
 
 			if (number >= 1000)
 			{
 				imporantFigures = GetImportantFigureCount(digits); // Get the amount of digits before decimal places.
 
-				string firstPart = num.ToString("F0").Substring(0, imporantFigures);
-				string secondPart = num.ToString("F0").Substring(imporantFigures, 2);
+				string firstPart = whole.Substring(0, imporantFigures);
+				string secondPart = whole.Substring(imporantFigures, 2);
 				string suffix = Language.Get(GetSuffix(number));
 
 				returnString = firstPart + "." + secondPart + suffix;
