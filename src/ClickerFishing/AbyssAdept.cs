@@ -6,7 +6,6 @@ namespace ClickerFishing
 	public class AbyssAdept : MultiplierPerkBase
 	{
 		#region Constructors
-		// Constructor
 		public AbyssAdept() { }
 
 		/// <summary>

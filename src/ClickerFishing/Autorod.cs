@@ -24,7 +24,6 @@ namespace ClickerFishing
 		private bool _firstUpgrade = true;
 
 		#region Constructors
-		// Constructor
 		public Autorod() { }
 
 		public Autorod(UpgradeButton UIButton)

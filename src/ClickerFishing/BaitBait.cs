@@ -9,7 +9,6 @@ namespace ClickerFishing
 	public class BaitBait : MultiplierPerkBase
 	{
 		#region Constructors
-		// Constructor
 		public BaitBait() { }
 
 		public BaitBait(UpgradeButton UIButton)
