@@ -128,7 +128,7 @@ namespace ClickerFishing
 			{
 				Debug.LogWarning("Autorod: " + e.Message);
 				// On overflow the largest decimal value is returned.
-				return new decimal(-1, -1, -1, false, 0);
+				return decimal.MaxValue;
 			}
 
 			return decimal.Floor(fishToGain);

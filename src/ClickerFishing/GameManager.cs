@@ -318,7 +318,7 @@ namespace ClickerFishing
             catch (System.OverflowException e)
             {
                 Debug.LogWarning("GameManager: " + e.Message);
-                ToolFishPerSecond = new decimal(-1, -1, -1, false, 0); // decimal max value
+                ToolFishPerSecond = decimal.MaxValue; // decimal max value
             }
 
             try
@@ -334,7 +334,7 @@ namespace ClickerFishing
             catch (System.OverflowException e)
             {
                 Debug.LogWarning("GameManager: " + e.Message);
-                FishPerTap = new decimal(-1, -1, -1, false, 0); // decimal max value
+                FishPerTap = decimal.MaxValue; // decimal max value
             }
             
             try
@@ -344,7 +344,7 @@ namespace ClickerFishing
             catch (System.OverflowException e)
             {
                 Debug.LogWarning("GameManager: " + e.Message);
-                AutorodFishPerSecond = new decimal(-1, -1, -1, false, 0); // decimal max value
+                AutorodFishPerSecond = decimal.MaxValue; // decimal max value
             }
 
             try
@@ -355,7 +355,7 @@ namespace ClickerFishing
             catch (System.OverflowException e)
             {
                 Debug.LogWarning("GameManager: " + e.Message);
-                CombinedFishPerSecond = new decimal(-1, -1, -1, false, 0); // decimal max value
+                CombinedFishPerSecond = decimal.MaxValue; // decimal max value
             }
 
             // The HUD pulses only on a real change: green when the value rises and orange when it
@@ -423,7 +423,7 @@ namespace ClickerFishing
             catch (System.OverflowException e)
             {
                 Debug.LogWarning("GameManager: " + e.Message);
-                targetAmount = new decimal(-1, -1, -1, false, 0); // decimal max value
+                targetAmount = decimal.MaxValue; // decimal max value
             }
             while (fish < targetAmount && distCovered < duration)
             {
@@ -457,7 +457,7 @@ namespace ClickerFishing
                     catch (System.OverflowException e)
                     {
                         Debug.LogWarning("GameManager: " + e.Message);
-                        fish = new decimal(-1, -1, -1, false, 0); // decimal max value
+                        fish = decimal.MaxValue; // decimal max value
                     }
                     floatAmount -= amountToAdd;
                 }
@@ -470,7 +470,7 @@ namespace ClickerFishing
                     catch (System.OverflowException e)
                     {
                         Debug.LogWarning("GameManager: " + e.Message);
-                        fish = new decimal(-1, -1, -1, false, 0); // decimal max value
+                        fish = decimal.MaxValue; // decimal max value
                     }
                     leftOverDecimals += fractionToAdd - fractionToAdd;
                     floatAmount -= fractionToAdd;
@@ -484,7 +484,7 @@ namespace ClickerFishing
             catch (System.OverflowException e)
             {
                 Debug.LogWarning("GameManager: " + e.Message);
-                fish = new decimal(-1, -1, -1, false, 0); // decimal max value
+                fish = decimal.MaxValue; // decimal max value
             }
         }
 
