@@ -69,7 +69,7 @@ namespace ClickerFishing {
 			// the whole catch is staked; with 300 fish and two tracks, 200 are taken and 100 stay.
 			decimal initialFishCount =
 				Globals.Instance.GameManager.GetFishCollected() / new decimal(3);
-			decimal requiredFishCount = new decimal(0);
+			decimal requiredFishCount = decimal.Zero;
 
 			nextCycleTimer = currentCycleDuration;
 			
@@ -261,7 +261,7 @@ namespace ClickerFishing {
 		}
 
 		public decimal GetTotalValue() {
-			decimal total = new decimal(0);
+			decimal total = decimal.Zero;
 			// A sum beyond decimal range is reported as decimal.MaxValue instead of throwing.
 			try {
 				foreach (InvestmentTrack track in investmentTracks) {
@@ -281,9 +281,9 @@ namespace ClickerFishing {
 
 			// Returns 0 when nothing is staked or all value is gone; otherwise 150 from a stake of
 			// 100 gives 50.
-			if (GetTotalValue() != new decimal(0) && initialInvestment != new decimal(0)) {
+			if (GetTotalValue() != decimal.Zero && initialInvestment != decimal.Zero) {
 				try {
-					percentChange = (float) ((GetTotalValue() / initialInvestment - new decimal(1)) * new decimal(100));
+					percentChange = (float) ((GetTotalValue() / initialInvestment - decimal.One) * new decimal(100));
 				}
 				catch (DivideByZeroException e) {
 					percentChange = 0;
