@@ -376,7 +376,7 @@ namespace ClickerFishing
             rewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{reward.ToString()}";
             rainRewardText.transform.localScale = Vector3.zero;
             rainRewardText.gameObject.SetActive(true);
-            rainRewardText.text = $"<sprite=\"iconsUI\" name=\"raincloud\">+{NumberFormatter.FormatTimeLeft((float)rainReward)}";
+            rainRewardText.text = $"<sprite=\"iconsUI\" name=\"raincloud\">+{NumberFormatter.FormatTimeLeft(rainReward)}";
             rewardText.transform.DOScale(Vector3.one, 0.5f);
             rainRewardText.transform.DOScale(Vector3.one, 0.5f);
 

@@ -261,7 +261,7 @@ namespace ClickerFishing
                 // cost = ceil(baseCost * costMultiplier^level * SharkTank). With 100, 1.15, level
                 // 2 and 1.0 this is ceil(132.25) = 133. The float power can reach infinity, and
                 // the decimal cast then throws; -1 marks that failure.
-                _currentCost = decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow((float)costMultiplier, _currentLevel) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.SharkTank))));
+                _currentCost = decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow(costMultiplier, _currentLevel) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.SharkTank))));
 
             }
             catch (OverflowException e)
@@ -275,7 +275,7 @@ namespace ClickerFishing
         {
             try
             {
-                var test = decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow((float)costMultiplier, level) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.SharkTank))));
+                var test = decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow(costMultiplier, level) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.SharkTank))));
 
                 return test;
             }
@@ -298,7 +298,7 @@ namespace ClickerFishing
             {
                 for (int i = 0; i < upgradeCount; i++)
                 {
-                    cost += decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow((float)costMultiplier, _currentLevel + i) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.SharkTank))));
+                    cost += decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow(costMultiplier, _currentLevel + i) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.SharkTank))));
                 }
             }
             catch (OverflowException e)

@@ -113,7 +113,7 @@ namespace ClickerFishing
             {
                 // This uses the FishyDeals perk, whereas contraptions use SharkTank. A result of
                 // -1 marks overflow.
-                _currentCost = decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow((float)costMultiplier, _currentLevel) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.FishyDeals))));
+                _currentCost = decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow(costMultiplier, _currentLevel) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.FishyDeals))));
             }
             catch (System.OverflowException e)
             {
@@ -126,7 +126,7 @@ namespace ClickerFishing
         {
             try
             {
-                var test = decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow((float)costMultiplier, level) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.FishyDeals))));
+                var test = decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow(costMultiplier, level) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.FishyDeals))));
 
                 return test;
             }
@@ -149,7 +149,7 @@ namespace ClickerFishing
             {
                 for (int i = 0; i < upgradeCount; i++)
                 {
-                    cost += decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow((float)costMultiplier, _currentLevel + i) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.FishyDeals))));
+                    cost += decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow(costMultiplier, _currentLevel + i) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.FishyDeals))));
                 }
             }
             catch (System.OverflowException e)

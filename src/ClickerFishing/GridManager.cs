@@ -744,7 +744,7 @@ namespace ClickerFishing
                 }
                 else
                 {
-                    newWaterSlotPrice = (decimal) Math.Round(newWaterSlotPrice * (decimal) slotClearPriceMultiplier);
+                    newWaterSlotPrice = Math.Round(newWaterSlotPrice * (decimal) slotClearPriceMultiplier);
                 }
 
                 Global.Instance.CurrentGameData.lakeData.newWaterSlotPrice = newWaterSlotPrice;
@@ -1228,7 +1228,7 @@ namespace ClickerFishing
                 }
                 else
                 {
-                    waterSlotPrice = (decimal) Math.Round(waterSlotPrice * (decimal) slotClearPriceMultiplier);
+                    waterSlotPrice = Math.Round(waterSlotPrice * (decimal) slotClearPriceMultiplier);
                 }
             }
 
