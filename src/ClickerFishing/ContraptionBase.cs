@@ -275,9 +275,7 @@ namespace ClickerFishing
         {
             try
             {
-                var test = decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow(costMultiplier, level) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.SharkTank))));
-
-                return test;
+                return decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow(costMultiplier, level) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.SharkTank))));
             }
             catch (OverflowException e)
             {

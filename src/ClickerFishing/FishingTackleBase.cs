@@ -126,9 +126,7 @@ namespace ClickerFishing
         {
             try
             {
-                var test = decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow(costMultiplier, level) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.FishyDeals))));
-
-                return test;
+                return decimal.Ceiling(((decimal)baseCost * (decimal)(Mathf.Pow(costMultiplier, level) * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.FishyDeals))));
             }
             catch (System.OverflowException e)
             {
