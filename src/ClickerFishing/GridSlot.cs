@@ -62,7 +62,7 @@ namespace ClickerFishing
         private bool readyToBreak; // -- Used for gold slots
 
         private GameObject _dragObject;
-        private ToolBase _tempTool;
+        private ToolBase _draggedTool;
 
         private Vector3 dragStartPosition;
 
@@ -490,30 +490,30 @@ namespace ClickerFishing
             // If no contraption in this slot, this is a "ground" type slot.
             if (!hasContraption)
             {
-                AudioSource temp = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
+                AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
 
-                temp.gameObject.SetActive(true);
+                source.gameObject.SetActive(true);
 
                 switch (type)
                 {
                     case GridManager.SlotType.Land:
                         UIManager.Instance.contraptionPanel.landTileInfoWindow.Open(this);
-                        Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.LandSelect);
+                        Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.LandSelect);
                         break;
                         
                     case GridManager.SlotType.GoldenLand:
                         UIManager.Instance.contraptionPanel.landTileInfoWindow.Open(this);
-                        Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.GoldSelect);
+                        Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.GoldSelect);
                         break;
 
                     case GridManager.SlotType.ShallowWater:
                         UIManager.Instance.contraptionPanel.landTileInfoWindow.Open(this);
-                        Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.LandSelect);
+                        Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.LandSelect);
                         break;
 
                     case GridManager.SlotType.DeepWater:
                         UIManager.Instance.contraptionPanel.landTileInfoWindow.Open(this);
-                        Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.LandSelect);
+                        Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.LandSelect);
                         break;
                 }
             }
@@ -545,37 +545,37 @@ namespace ClickerFishing
 
             if (tool != null)
             {
-                _tempTool = tool;
+                _draggedTool = tool;
                 tool.Deactivate();
                 tool.UpdateStats();
             }
 
-            if (_tempTool != null)
+            if (_draggedTool != null)
             {
-                AudioSource temp = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
+                AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
 
-                temp.gameObject.SetActive(true);
+                source.gameObject.SetActive(true);
 
-                Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.ToolPickup);
+                Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.ToolPickup);
 
                 RemoveToolFromSlot();
 
                 _dragObject = new GameObject(name);
                 SpriteRenderer _dragRenderer = _dragObject.AddComponent<SpriteRenderer>();
-                _dragRenderer.sprite = _tempTool.icon;
+                _dragRenderer.sprite = _draggedTool.icon;
                 _dragRenderer.sortingLayerName = "UI";
                 _dragRenderer.sortingOrder = 2;
                 // Touch 0 is read directly, so this needs an active touch.
-                Vector3 os = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
-                os.z = 0f;
-                _dragObject.transform.position = os;
+                Vector3 dragPosition = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
+                dragPosition.z = 0f;
+                _dragObject.transform.position = dragPosition;
             }
         }
 
 
 
         /// <summary>
-        /// Every path puts _tempTool somewhere: on an empty water tile, swapped with the target's
+        /// Every path puts _draggedTool somewhere: on an empty water tile, swapped with the target's
         /// tool, or back on this slot when the drop is invalid.
         /// </summary>
         public void EndDrag()
@@ -592,75 +592,75 @@ namespace ClickerFishing
                     {
                         if (!targetSlot.hasContraption)
                         {
-                            _gridManager.PlaceContraptionToSlot(targetSlot, _tempTool);
+                            _gridManager.PlaceContraptionToSlot(targetSlot, _draggedTool);
 
-                            AudioSource temp = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
+                            AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
 
-                            temp.gameObject.SetActive(true);
+                            source.gameObject.SetActive(true);
 
-                            Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.ToolPlace);
+                            Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.ToolPlace);
                         }
                         else
                         {
-                            AudioSource temp = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
+                            AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
 
-                            temp.gameObject.SetActive(true);
+                            source.gameObject.SetActive(true);
 
-                            Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.ToolPlaceSwap);
+                            Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.ToolPlaceSwap);
 
                             // The target's tool moves to this slot and the carried tool takes its
                             // place, so neither tool is lost.
-                            ToolBase tempPotentialTool = targetSlot.tool;
+                            ToolBase targetTool = targetSlot.tool;
 
-                            tempPotentialTool.Deactivate();
-                            tempPotentialTool.UpdateStats();
+                            targetTool.Deactivate();
+                            targetTool.UpdateStats();
                             targetSlot.RemoveToolFromSlot();
 
                             //Replace the contraption in the origin slot
-                            _gridManager.PlaceContraptionToSlot(this, tempPotentialTool);
+                            _gridManager.PlaceContraptionToSlot(this, targetTool);
 
 
                             //Replace the contraption in the new selected slot
-                            _gridManager.PlaceContraptionToSlot(targetSlot, _tempTool);
+                            _gridManager.PlaceContraptionToSlot(targetSlot, _draggedTool);
                         }
                     }
                     // Else if what we're trying to move isn't valid
                     else
                     {
-                        _gridManager.PlaceContraptionToSlot(this, _tempTool);
+                        _gridManager.PlaceContraptionToSlot(this, _draggedTool);
 
-                        AudioSource temp = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
+                        AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
 
-                        temp.gameObject.SetActive(true);
+                        source.gameObject.SetActive(true);
 
-                        Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.ToolPlaceError);
+                        Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.ToolPlaceError);
                     }
 
-                    _tempTool = null;
+                    _draggedTool = null;
 
                 }
                 else
                 {
-                    _gridManager.PlaceContraptionToSlot(this, _tempTool);
-                    _tempTool = null;
+                    _gridManager.PlaceContraptionToSlot(this, _draggedTool);
+                    _draggedTool = null;
 
-                    AudioSource temp = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
+                    AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
 
-                    temp.gameObject.SetActive(true);
+                    source.gameObject.SetActive(true);
 
-                    Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.ToolPlaceError);
+                    Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.ToolPlaceError);
                 }
             }
             else
             {
-                _gridManager.PlaceContraptionToSlot(this, _tempTool);
-                _tempTool = null;
+                _gridManager.PlaceContraptionToSlot(this, _draggedTool);
+                _draggedTool = null;
 
-                AudioSource temp = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
+                AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
 
-                temp.gameObject.SetActive(true);
+                source.gameObject.SetActive(true);
 
-                Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.ToolPlaceError);
+                Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.ToolPlaceError);
             }
 
             Destroy(_dragObject);
@@ -670,9 +670,9 @@ namespace ClickerFishing
         {
             if (_dragObject != null)
             {
-                Vector3 os = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
-                os.z = 0f;
-                _dragObject.transform.position = os;
+                Vector3 dragPosition = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
+                dragPosition.z = 0f;
+                _dragObject.transform.position = dragPosition;
             }
         }
 
@@ -807,9 +807,9 @@ namespace ClickerFishing
             {
                 Debug.Log("dragging");
 
-                Vector3 os = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
-                os.z = 0f;
-                _dragObject.transform.position = os;
+                Vector3 dragPosition = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
+                dragPosition.z = 0f;
+                _dragObject.transform.position = dragPosition;
             }
             else if (tool == null)
             {
@@ -834,29 +834,29 @@ namespace ClickerFishing
 
                     if (tool != null)
                     {
-                        _tempTool = tool;
+                        _draggedTool = tool;
                         tool.Deactivate();
                         tool.UpdateStats();
                     }
 
-                    if (_tempTool != null)
+                    if (_draggedTool != null)
                     {
-                        AudioSource temp = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
+                        AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
 
-                        temp.gameObject.SetActive(true);
+                        source.gameObject.SetActive(true);
 
-                        Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.ToolPickup);
+                        Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.ToolPickup);
 
                         RemoveToolFromSlot();
 
                         _dragObject = new GameObject(name);
                         SpriteRenderer _dragRenderer = _dragObject.AddComponent<SpriteRenderer>();
-                        _dragRenderer.sprite = _tempTool.icon;
+                        _dragRenderer.sprite = _draggedTool.icon;
                         _dragRenderer.sortingLayerName = "UI";
                         _dragRenderer.sortingOrder = 2;
-                        Vector3 os = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
-                        os.z = 0f;
-                        _dragObject.transform.position = os;
+                        Vector3 dragPosition = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);
+                        dragPosition.z = 0f;
+                        _dragObject.transform.position = dragPosition;
                     }
                 }
 
@@ -893,73 +893,73 @@ namespace ClickerFishing
                     {
                         if (!targetSlot.hasContraption)
                         {
-                            _gridManager.PlaceContraptionToSlot(targetSlot, _tempTool);
+                            _gridManager.PlaceContraptionToSlot(targetSlot, _draggedTool);
 
-                            AudioSource temp = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
+                            AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
 
-                            temp.gameObject.SetActive(true);
+                            source.gameObject.SetActive(true);
 
-                            Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.ToolPlace);
+                            Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.ToolPlace);
                         }
                         else
                         {
-                            AudioSource temp = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
+                            AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
 
-                            temp.gameObject.SetActive(true);
+                            source.gameObject.SetActive(true);
 
-                            Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.ToolPlaceSwap);
+                            Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.ToolPlaceSwap);
 
-                            ToolBase tempPotentialTool = targetSlot.tool;
+                            ToolBase targetTool = targetSlot.tool;
 
-                            tempPotentialTool.Deactivate();
-                            tempPotentialTool.UpdateStats();
+                            targetTool.Deactivate();
+                            targetTool.UpdateStats();
                             targetSlot.RemoveToolFromSlot();
 
                             //Replace the contraption in the origin slot
-                            _gridManager.PlaceContraptionToSlot(this, tempPotentialTool);
+                            _gridManager.PlaceContraptionToSlot(this, targetTool);
 
 
                             //Replace the contraption in the new selected slot
-                            _gridManager.PlaceContraptionToSlot(targetSlot, _tempTool);
+                            _gridManager.PlaceContraptionToSlot(targetSlot, _draggedTool);
                         }
                     }
                     // Else if what we're trying to move isn't valid
                     else
                     {
-                        _gridManager.PlaceContraptionToSlot(this, _tempTool);
+                        _gridManager.PlaceContraptionToSlot(this, _draggedTool);
 
-                        AudioSource temp = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
+                        AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
 
-                        temp.gameObject.SetActive(true);
+                        source.gameObject.SetActive(true);
 
-                        Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.ToolPlaceError);
+                        Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.ToolPlaceError);
                     }
 
-                    _tempTool = null;
+                    _draggedTool = null;
 
                 }
                 else
                 {
-                    _gridManager.PlaceContraptionToSlot(this, _tempTool);
-                    _tempTool = null;
+                    _gridManager.PlaceContraptionToSlot(this, _draggedTool);
+                    _draggedTool = null;
 
-                    AudioSource temp = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
+                    AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
 
-                    temp.gameObject.SetActive(true);
+                    source.gameObject.SetActive(true);
 
-                    Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.ToolPlaceError);
+                    Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.ToolPlaceError);
                 }
             }
             else
             {
-                _gridManager.PlaceContraptionToSlot(this, _tempTool);
-                _tempTool = null;
+                _gridManager.PlaceContraptionToSlot(this, _draggedTool);
+                _draggedTool = null;
 
-                AudioSource temp = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
+                AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
 
-                temp.gameObject.SetActive(true);
+                source.gameObject.SetActive(true);
 
-                Globals.Instance.AudioManager.PlayAudio(temp, AudioManager.SFXType.ToolPlaceError);
+                Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.ToolPlaceError);
             }
 
             Destroy(_dragObject);
