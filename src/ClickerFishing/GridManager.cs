@@ -148,17 +148,17 @@ namespace ClickerFishing
 
         /// <summary>
         /// True when any action is affordable: the next tile price, a finished gold timer, or a
-        /// tool upgrade. The name says the opposite of what it returns.
+        /// tool upgrade.
         /// </summary>
         public bool CheckIfActionsAreAvailable()
         {
-            bool allActionsDone = false;
+            bool actionsAvailable = false;
 
             if (Globals.Instance.GameManager.GetFishCollected() >= NewWaterSlotPrice ||
                 (GoldSlotSetToClear != null && GoldSlotSetToClear.GoldSlotTimer <= 0) || ToolReadyToUpgrade)
-                allActionsDone = true;
+                actionsAvailable = true;
 
-            return allActionsDone;
+            return actionsAvailable;
         }
 
         
@@ -272,7 +272,7 @@ namespace ClickerFishing
             var previousFPT = Globals.Instance.GameManager.CombinedActiveMultiplier;
             // True when moving to a lower lake. This decides whether the MemoryLane perk keeps
             // part of the fish.
-            var previousLevel = targetLevel < currentLake;
+            var toEarlierLake = targetLevel < currentLake;
 
             ChangingLake = true;
             StartCoroutine(UIManager.Instance.PerformTransition(3f));
@@ -302,7 +302,7 @@ namespace ClickerFishing
             //We stop the RefreshGrowthCoroutine on Lake Change so that our per second calculations don't recalculate while we animate the fish with Flexible tweens
             Globals.Instance.GameManager.StopAllCoroutines();
 
-            if (previousLevel)
+            if (toEarlierLake)
             {
                 // Returning to an earlier lake keeps fish scaled by MemoryLane and rounded. Moving
                 // forward zeroes the fish count.
@@ -818,14 +818,14 @@ namespace ClickerFishing
                 {
                     int index_X = slot.xIndex;
                     int index_Y = slot.yIndex;
-                    int index_count = 0;
+                    int landNeighbours = 0;
 
                     if (index_X + 1 < gridWidth)
                     {
                         if (slots[index_X + 1, index_Y].type == SlotType.Land ||
                             slots[index_X + 1, index_Y].type == SlotType.GoldenLand)
                         {
-                            index_count += 1;
+                            landNeighbours += 1;
                         }
                     }
 
@@ -835,7 +835,7 @@ namespace ClickerFishing
                         if (slots[index_X - 1, index_Y].type == SlotType.Land ||
                             slots[index_X - 1, index_Y].type == SlotType.GoldenLand)
                         {
-                            index_count += 1;
+                            landNeighbours += 1;
                         }
                     }
 
@@ -845,7 +845,7 @@ namespace ClickerFishing
                         if (slots[index_X, index_Y + 1].type == SlotType.Land ||
                             slots[index_X, index_Y + 1].type == SlotType.GoldenLand)
                         {
-                            index_count += 1;
+                            landNeighbours += 1;
                         }
                     }
 
@@ -855,11 +855,11 @@ namespace ClickerFishing
                         if (slots[index_X, index_Y - 1].type == SlotType.Land ||
                             slots[index_X, index_Y - 1].type == SlotType.GoldenLand)
                         {
-                            index_count += 1;
+                            landNeighbours += 1;
                         }
                     }
 
-                    if (index_count == 4)
+                    if (landNeighbours == 4)
                     {
                         return true;
                     }
@@ -873,14 +873,14 @@ namespace ClickerFishing
         {
             foreach (var slot in slots)
             {
-                bool checkSlot;
+                bool isShallow;
 
                 // Only water and empty tiles are reclassified. A tile is shallow when any
                 // neighbour is land, rock or gold, or when it sits on the grid edge. Otherwise it
                 // becomes deep, and the event fires only on the change to deep.
                 if (slot.type == SlotType.DeepWater || slot.type == SlotType.ShallowWater || slot.type == SlotType.Null)
                 {
-                    checkSlot = false;
+                    isShallow = false;
 
                     int index_X = slot.xIndex;
                     int index_Y = slot.yIndex;
@@ -892,17 +892,17 @@ namespace ClickerFishing
                         {
                             if (slots[index_X + 1, index_Y].type == SlotType.Land || slots[index_X + 1, index_Y].type == SlotType.Rock || slots[index_X + 1, index_Y].type == SlotType.GoldenLand)
                             {
-                                checkSlot = true;
+                                isShallow = true;
                             }
                         }
                         else
                         {
-                            checkSlot = true;
+                            isShallow = true;
                         }
                     }
                     catch (IndexOutOfRangeException e)
                     {
-                        checkSlot = true;
+                        isShallow = true;
                         Debug.LogError("GridManager UpdateSlotTypes: " + e.Message);
                     }
 
@@ -912,17 +912,17 @@ namespace ClickerFishing
                         {
                             if (slots[index_X - 1, index_Y].type == SlotType.Land  || slots[index_X - 1, index_Y].type == SlotType.Rock || slots[index_X - 1, index_Y].type == SlotType.GoldenLand)
                             {
-                                checkSlot = true;
+                                isShallow = true;
                             }
                         }
                         else
                         {
-                            checkSlot = true;
+                            isShallow = true;
                         }
                     }
                     catch (IndexOutOfRangeException e)
                     {
-                        checkSlot = true;
+                        isShallow = true;
                         Debug.LogError("GridManager UpdateSlotTypes: " + e.Message);
                     }
 
@@ -932,17 +932,17 @@ namespace ClickerFishing
                         {
                             if (slots[index_X, index_Y + 1].type == SlotType.Land  || slots[index_X, index_Y + 1].type == SlotType.Rock || slots[index_X, index_Y + 1].type == SlotType.GoldenLand)
                             {
-                                checkSlot = true;
+                                isShallow = true;
                             }
                         }
                         else
                         {
-                            checkSlot = true;
+                            isShallow = true;
                         }
                     }
                     catch (IndexOutOfRangeException e)
                     {
-                        checkSlot = true;
+                        isShallow = true;
                         Debug.LogError("GridManager UpdateSlotTypes: " + e.Message);
                     }
 
@@ -952,21 +952,21 @@ namespace ClickerFishing
                         {
                             if (slots[index_X, index_Y - 1].type == SlotType.Land  || slots[index_X, index_Y - 1].type == SlotType.Rock || slots[index_X, index_Y - 1].type == SlotType.GoldenLand)
                             {
-                                checkSlot = true;
+                                isShallow = true;
                             }
                         }
                         else
                         {
-                            checkSlot = true;
+                            isShallow = true;
                         }
                     }
                     catch (IndexOutOfRangeException e)
                     {
-                        checkSlot = true;
+                        isShallow = true;
                         Debug.LogError("GridManager UpdateSlotTypes: " + e.Message);
                     }
 
-                    if (checkSlot == false)
+                    if (isShallow == false)
                     {
                         if (slot.type != SlotType.DeepWater)
                         {
@@ -975,7 +975,7 @@ namespace ClickerFishing
                             DeepWaterCreatedEvent?.Invoke();
                         }
                     }
-                    else if (checkSlot == true)
+                    else if (isShallow == true)
                     {
                         if (slot.type != SlotType.ShallowWater)
                         {
@@ -1039,7 +1039,7 @@ namespace ClickerFishing
         /// </summary>
         public List<GridSlot> CreateOuterRing(int playAreaTileCount)
         {
-            var give = new List<GridSlot>();
+            var ring = new List<GridSlot>();
 
             int padding = 0;
             // For the 6x6 grid: 16 tiles take the ring at padding 0 around a 4x4 middle, and 5–15
@@ -1066,12 +1066,12 @@ namespace ClickerFishing
                         x == padding && y >= padding && y <= gridHeight - (padding + 1) ||
                         x == gridWidth - (padding + 1) && y >= padding && y <= gridHeight - (padding + 1))
                     {
-                        give.Add(slots[x, y]);
+                        ring.Add(slots[x, y]);
                     }
                 }
             }
 
-            return give;
+            return ring;
         }
 
         /// <summary>
@@ -1096,16 +1096,16 @@ namespace ClickerFishing
                 padding = playAreaTileCount == 36 ? 0 : 1;
             }
 
-            var give = new List<GridSlot>();
+            var middle = new List<GridSlot>();
             for (var y = padding; y < gridHeight - padding; y++)
             {
                 for (var x = padding; x < gridWidth - padding; x++)
                 {
-                    give.Add(slots[x, y]);
+                    middle.Add(slots[x, y]);
                 }
             }
 
-            return give;
+            return middle;
         }
 
         public void FillEmptySlots()
