@@ -232,7 +232,7 @@ namespace ClickerFishing
 
             yield return new WaitWhile(() => rewardSequence.IsPlaying());
 
-            int tempGold = goldReward;
+            int goldFishLeft = goldReward;
             goldFishRewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{goldReward.ToString()}";
             fishRewardText.text = $"<sprite=\"iconsUI\" name=\"fish02\">{NumberFormatter.FormatNumber(regularReward)}";
 
@@ -246,18 +246,18 @@ namespace ClickerFishing
 
             Tween rewardTextPunch = null;
 
-            while (tempGold > 0)
+            while (goldFishLeft > 0)
             {
                 // Gold is granted one unit at a time as the counter ticks down, so the totals
                 // already paid always match what is shown.
                 if (Time.time - eventTime >= speed)
                 {
                     eventTime = Time.time;
-                    if (tempGold > 0)
+                    if (goldFishLeft > 0)
                     {
-                        tempGold--;
+                        goldFishLeft--;
 
-                        goldFishRewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{tempGold.ToString()}";
+                        goldFishRewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{goldFishLeft.ToString()}";
                         // Completing the previous punch before starting a new one stops scale
                         // offsets from stacking.
                         if(rewardTextPunch != null) { rewardTextPunch.Kill(true); }
@@ -278,10 +278,10 @@ namespace ClickerFishing
 
                 // Any key or tap pays out all remaining gold at once and ends the loop.
                 if (Input.anyKeyDown) { 
-                    Globals.Instance.GameManager.GoldFish += tempGold;
-                    Shop.Shop.GoldFishInBowl += tempGold;
-                    tempGold = 0;
-                    goldFishRewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{tempGold.ToString()}";
+                    Globals.Instance.GameManager.GoldFish += goldFishLeft;
+                    Shop.Shop.GoldFishInBowl += goldFishLeft;
+                    goldFishLeft = 0;
+                    goldFishRewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{goldFishLeft.ToString()}";
                 }
 
                 yield return null;
@@ -332,11 +332,11 @@ namespace ClickerFishing
         {
             float startTime = Time.time;
             float animationTime = (Time.time - startTime) / duration;
-            int temp = amount;
+            int amountShown = amount;
             while (animationTime < 1)
             {
                 animationTime = (Time.time - startTime) / duration;
-                temp = Mathf.FloorToInt(amount * animationTime);
+                amountShown = Mathf.FloorToInt(amount * animationTime);
                 yield return null;
             }
         }

@@ -328,11 +328,11 @@ namespace ClickerFishing
 
             // BossDataElement is a class, so a record found in the list is updated in place; only
             // a first catch adds one.
-            foreach(var temp in data.datas)
+            foreach(var element in data.datas)
             {
-                if(temp.type == bossType)
+                if(element.type == bossType)
                 {
-                    dataElement = temp;
+                    dataElement = element;
                     break;
                 }
             }
@@ -370,7 +370,7 @@ namespace ClickerFishing
             rewardCanvas.Init(bossType, true);
             yield return StartCoroutine(rewardCanvas.AnimationRoutine());
 
-            int temp = reward;
+            int goldFishLeft = reward;
             rewardText.transform.localScale = Vector3.zero;
             rewardText.gameObject.SetActive(true);
             rewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{reward.ToString()}";
@@ -389,13 +389,13 @@ namespace ClickerFishing
             float speed = reward < 16 ? 0.2f : 0.1f;
             float eventTime = Time.time;
             Tween rewardTextPunch = null;
-            while (temp > 0)
+            while (goldFishLeft > 0)
             {
                 if (Time.time - eventTime >= speed)
                 {
                     eventTime = Time.time;
-                    temp -= 1;
-                    rewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{temp.ToString()}";
+                    goldFishLeft -= 1;
+                    rewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{goldFishLeft.ToString()}";
                     // Completes the previous punch before starting a new one so the scale returns
                     // to one first.
                     rewardTextPunch?.Kill(complete: true);
@@ -411,9 +411,9 @@ namespace ClickerFishing
                 }
                 if (Input.anyKeyDown)
                 {
-                    Globals.Instance.GameManager.GoldFish += temp;
-                    temp = 0;
-                    rewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{temp.ToString()}";
+                    Globals.Instance.GameManager.GoldFish += goldFishLeft;
+                    goldFishLeft = 0;
+                    rewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{goldFishLeft.ToString()}";
                 }
                 yield return null;
             }
@@ -437,7 +437,7 @@ namespace ClickerFishing
             rewardCanvas.Init(bossType, false);
             yield return StartCoroutine(rewardCanvas.AnimationRoutine());
 
-            int temp = reward;
+            int goldFishLeft = reward;
             rewardText.transform.localScale = Vector3.zero;
             rewardText.gameObject.SetActive(true);
             rewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{reward.ToString()}";
@@ -448,13 +448,13 @@ namespace ClickerFishing
             float speed = reward < 16 ? 0.3f : 0.2f;
             float eventTime = Time.time;
             Tween rewardTextPunch = null;
-            while (temp > 0)
+            while (goldFishLeft > 0)
             {
                 if (Time.time - eventTime >= speed)
                 {
                     eventTime = Time.time;
-                    temp -= 1;
-                    rewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{temp.ToString()}";
+                    goldFishLeft -= 1;
+                    rewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{goldFishLeft.ToString()}";
                     rewardTextPunch?.Kill(complete: true);
                     rewardTextPunch = rewardText.transform.DOPunchScale(Vector3.one * 0.2f, speed, 5);
 
@@ -468,9 +468,9 @@ namespace ClickerFishing
                 }
                 if (Input.anyKeyDown)
                 {
-                    Globals.Instance.GameManager.GoldFish += temp;
-                    temp = 0;
-                    rewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{temp.ToString()}";
+                    Globals.Instance.GameManager.GoldFish += goldFishLeft;
+                    goldFishLeft = 0;
+                    rewardText.text = $"<sprite=\"iconsUI\" name=\"goldfish01\">{goldFishLeft.ToString()}";
                 }
                 yield return null;
             }

@@ -111,7 +111,7 @@ namespace ClickerFishing
 
         private void Hit()
         {
-            float progressMultiplier;
+            float progressDivisor;
 
             // Distance from centre picks a divisor: within 15 divides by 2, within 45 by 10, and
             // anything else by 20, so taps nearer the centre fill the bar faster.
@@ -120,15 +120,15 @@ namespace ClickerFishing
             if (absIndirector < 15f)
             {
                 Debug.Log("Perfect!");
-                progressMultiplier = 2f;
+                progressDivisor = 2f;
             }
             else if (absIndirector < 45f)
             {
-                progressMultiplier = 10f;
+                progressDivisor = 10f;
             }
             else
             {
-                progressMultiplier = 20f;
+                progressDivisor = 20f;
             }
 
             AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
@@ -136,7 +136,7 @@ namespace ClickerFishing
             Globals.Instance.AudioManager.PlayAudio(source, AudioManager.SFXType.BigFishTap);
 
             // Clamped at 1, e.g. rate 0.5 with divisor 2 adds 0.25.
-            progress = Mathf.Min(progress + progressRate / progressMultiplier, 1);
+            progress = Mathf.Min(progress + progressRate / progressDivisor, 1);
             DOTween.To(() => progressBar.fillAmount, x => progressBar.fillAmount = x, progress, 1).OnComplete(() => CheckProgress());
         }
 
@@ -189,7 +189,7 @@ namespace ClickerFishing
                 yield return new WaitForSeconds(0.3f);
             }
 
-            int temp = reward;
+            int goldFishLeft = reward;
             rewardText.text = String.Format("<sprite=\"iconsUI\" name=\"goldfish01\">{0}", reward.ToString());
             yield return new WaitForSeconds(1f);
 
@@ -197,13 +197,13 @@ namespace ClickerFishing
             Tween rewardTextPunch = null;
 
             // Counts fish down one per `speed` seconds, crediting each fish as it is shown.
-            while (temp > 0)
+            while (goldFishLeft > 0)
             {
                 if (Time.time - eventTime >= speed)
                 {
                     eventTime = Time.time;
-                    temp -= 1;
-                    rewardText.text = String.Format("<sprite=\"iconsUI\" name=\"goldfish01\">{0}", temp.ToString());
+                    goldFishLeft -= 1;
+                    rewardText.text = String.Format("<sprite=\"iconsUI\" name=\"goldfish01\">{0}", goldFishLeft.ToString());
 
                     if (rewardTextPunch != null)
                     {
@@ -227,9 +227,9 @@ namespace ClickerFishing
                 // awarded is always exactly `reward`.
                 if (Input.anyKeyDown)
                 {
-                    Globals.Instance.GameManager.GoldFish += temp;
-                    temp = 0;
-                    rewardText.text = String.Format("<sprite=\"iconsUI\" name=\"goldfish01\">{0}", temp.ToString());
+                    Globals.Instance.GameManager.GoldFish += goldFishLeft;
+                    goldFishLeft = 0;
+                    rewardText.text = String.Format("<sprite=\"iconsUI\" name=\"goldfish01\">{0}", goldFishLeft.ToString());
                 }
                 yield return null;
             }
