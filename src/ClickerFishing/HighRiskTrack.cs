@@ -61,13 +61,13 @@ namespace ClickerFishing
         /// </summary>
         public override void UpdateHistory()
         {
-            float[] tempHistory = Systems.Global.Instance.CurrentGameData.investingData.highRiskHistory;
-            for (int i = 0; i < tempHistory.Length - 1; i++)
+            float[] history = Systems.Global.Instance.CurrentGameData.investingData.highRiskHistory;
+            for (int i = 0; i < history.Length - 1; i++)
             {
-                tempHistory[i] = tempHistory[i + 1];
+                history[i] = history[i + 1];
             }
-            tempHistory[tempHistory.Length - 1] = GetCurrentChange();
-            Systems.Global.Instance.CurrentGameData.investingData.highRiskHistory = tempHistory;
+            history[history.Length - 1] = GetCurrentChange();
+            Systems.Global.Instance.CurrentGameData.investingData.highRiskHistory = history;
         }
     }
 }

@@ -56,15 +56,15 @@ namespace ClickerFishing {
 		}
 
 		public override void UpdateHistory() {
-			float[] k = Global.Instance.CurrentGameData.investingData.lowRiskHistory;
+			float[] history = Global.Instance.CurrentGameData.investingData.lowRiskHistory;
 			// Shifts every point one slot left, dropping the oldest, then writes the newest change
 			// at the end.
-			for (int i = 0; i < k.Length - 1; i++) {
-				k[i] = k[i + 1];
+			for (int i = 0; i < history.Length - 1; i++) {
+				history[i] = history[i + 1];
 			}
 			
-			k[k.Length - 1] = GetCurrentChange();
-			Global.Instance.CurrentGameData.investingData.lowRiskHistory = k;
+			history[history.Length - 1] = GetCurrentChange();
+			Global.Instance.CurrentGameData.investingData.lowRiskHistory = history;
 		}
 	}
 }

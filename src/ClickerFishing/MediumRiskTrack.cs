@@ -56,14 +56,14 @@ namespace ClickerFishing {
 		}
 
 		public override void UpdateHistory() {
-			float[] k = Global.Instance.CurrentGameData.investingData.mediumRiskHistory;
+			float[] history = Global.Instance.CurrentGameData.investingData.mediumRiskHistory;
 			// Oldest point drops off the front; the latest percent change goes in the last slot.
-			for (int i = 0; i < k.Length - 1; i++) {
-				k[i] = k[i + 1];
+			for (int i = 0; i < history.Length - 1; i++) {
+				history[i] = history[i + 1];
 			}
 			
-			k[k.Length - 1] = GetCurrentChange();
-			Global.Instance.CurrentGameData.investingData.mediumRiskHistory = k;
+			history[history.Length - 1] = GetCurrentChange();
+			Global.Instance.CurrentGameData.investingData.mediumRiskHistory = history;
 		}
 	}
 }
