@@ -110,7 +110,7 @@ namespace ClickerFishing
                 case Direction.Global:
                     // add every slot on the grid
 
-                    GridSlot slotsInRow;
+                    GridSlot slot;
                     GridSlot[,] slots = _gridManager.slots;
 
                     int width = slots.GetLength(0);
@@ -120,8 +120,8 @@ namespace ClickerFishing
                     {
                         for (int y = 0; y < height; y++)
                         {
-                            slotsInRow = slots[x, y];
-                            _gridsInRange.Add(slotsInRow);
+                            slot = slots[x, y];
+                            _gridsInRange.Add(slot);
                         }
                     }
                     break;

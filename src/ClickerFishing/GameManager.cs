@@ -442,11 +442,11 @@ namespace ClickerFishing
         /// </summary>
         IEnumerator AddFishToCollected(decimal amountToAdd)
         {
-            decimal floatAmount = amountToAdd;
+            decimal amountLeft = amountToAdd;
             // For 500 the step is 50, so the amount arrives over ten frames.
-            decimal fractionToAdd = (floatAmount * 0.1m);
+            decimal fractionToAdd = (amountLeft * 0.1m);
             decimal leftOverDecimals = 0;
-            while (floatAmount > 0)
+            while (amountLeft > 0)
             {
                 if (fractionToAdd < 1)
                 {
@@ -459,7 +459,7 @@ namespace ClickerFishing
                         Debug.LogWarning("GameManager: " + e.Message);
                         fish = decimal.MaxValue; // decimal max value
                     }
-                    floatAmount -= amountToAdd;
+                    amountLeft -= amountToAdd;
                 }
                 else
                 {
@@ -473,7 +473,7 @@ namespace ClickerFishing
                         fish = decimal.MaxValue; // decimal max value
                     }
                     leftOverDecimals += fractionToAdd - fractionToAdd;
-                    floatAmount -= fractionToAdd;
+                    amountLeft -= fractionToAdd;
                     yield return null;
                 }
             }

@@ -518,8 +518,8 @@ namespace ClickerFishing
             {
                 if (!draggingSlot)
                 {
-                    Vector2 magnitude = touchPos - Input.GetTouch(0).position;
-                    if (magnitude.magnitude >= 30)
+                    Vector2 offset = touchPos - Input.GetTouch(0).position;
+                    if (offset.magnitude >= 30)
                     {
                         draggingSlot = true;
                         slotHit.BeginDrag();

@@ -144,11 +144,11 @@ namespace ClickerFishing {
 		}
 
 		private void MoustacheFlicker() {
-			int index = Random.Range(0, 100);
+			int roll = Random.Range(0, 100);
 
 			// Range(0, 100) gives 0 to 99 and the test is inclusive, so a chance of 10 flickers on
 			// 11 of 100 rolls.
-			if (index <= moustacheFlickerChance) {
+			if (roll <= moustacheFlickerChance) {
 				_animator.SetInteger("animState", 4);
 			}
 			else {

@@ -175,16 +175,16 @@ namespace ClickerFishing
         /// </summary>
         public virtual int GetMaxUpgradeCount()
         {
-            decimal count = this._currentCost;
+            decimal totalCost = this._currentCost;
             int upgradeCount = 1;
 
             try
             {
-                while (count < Systems.Globals.Instance.GameManager.GetFishCollected())
+                while (totalCost < Systems.Globals.Instance.GameManager.GetFishCollected())
                 {
-                    count += GetCostByLevel(_currentLevel + upgradeCount);
+                    totalCost += GetCostByLevel(_currentLevel + upgradeCount);
 
-                    if (count <= Systems.Globals.Instance.GameManager.GetFishCollected())
+                    if (totalCost <= Systems.Globals.Instance.GameManager.GetFishCollected())
                     {
                         upgradeCount++;
                     }

@@ -64,17 +64,17 @@ namespace ClickerFishing
 
             // Multiplying by the SecretLure perk means a missing perk returns 0 and the chance
             // becomes 0.
-            float roundedUniqueChance = _uniqueFishChance * Systems.Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.SecretLure);
+            float uniqueChance = _uniqueFishChance * Systems.Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.SecretLure);
 
             // If the Double Rare Spawns bonus is active, double the chance for rare fish to spawn.
             if (Systems.Globals.Instance.GameManager.DoubleRareFishChance)
             {
                 // Doubling is applied after the soft cap, so the effective chance can exceed
                 // rateSoftCap.
-                roundedUniqueChance *= 2f;
+                uniqueChance *= 2f;
             }
 
-            if (catchChance <= roundedUniqueChance)
+            if (catchChance <= uniqueChance)
             {
                 UniqueFishCaught();
                 return true;
