@@ -79,7 +79,7 @@ namespace ClickerFishing
          yield return new WaitForSeconds(1f);
          // Read before any reset runs, so the gain uses the finished run's highest lake and water
          // count.
-         float tempNewAscensionMultiplier = CalculateNewAscensionMultiplier();
+         float newAscensionMultiplier = CalculateNewAscensionMultiplier();
          Globals.Instance.GridManager.AscensionReset();
          Globals.Instance.Player.PerkManager.AscensionReset(false);
          yield return new WaitForSeconds(1f);
@@ -92,7 +92,7 @@ namespace ClickerFishing
          Globals.Instance.GridManager.UpdateLakeMultiplier();
          // Applied after PerkManager.AscensionReset, so the Fishpocalypse factor is read from the
          // perks as they are after the reset.
-         IncreaseAscensionMultiplier(tempNewAscensionMultiplier);
+         IncreaseAscensionMultiplier(newAscensionMultiplier);
          ascensionCount++;
          hasAscended = true;
          Global.Instance.CurrentGameData.ascensions = ascensionCount;

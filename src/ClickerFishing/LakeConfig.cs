@@ -13,17 +13,17 @@ namespace ClickerFishing
         /// </summary>
         public Lake GetLakeConfig(int level)
         {
-            Lake temp = null;
+            Lake match = null;
 
             foreach(Lake lake in lakes)
             {
                 if(lake.level == level)
                 {
-                    temp = lake;
+                    match = lake;
                 }
             }
 
-            return temp;
+            return match;
         }
     }
 }

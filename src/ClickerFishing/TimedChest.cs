@@ -165,9 +165,9 @@ namespace ClickerFishing
 
         public int GetRewardIndex()
         {
-            int tempLevel = Globals.Instance.LevelManager.currentLevel;
+            int level = Globals.Instance.LevelManager.currentLevel;
             // Each level owns three consecutive perks, e.g. level 2 uses indexes 3 to 5.
-            int perkRange = tempLevel * 3;
+            int perkRange = level * 3;
 
             List<int> indexes = new List<int>();
 
