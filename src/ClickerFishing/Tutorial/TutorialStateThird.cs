@@ -17,7 +17,7 @@ namespace ClickerFishing.Tutorial
             stateName = "SelectTile";
             tutorialView = CameraMovement.View.Contraptions;
             // The target is picked once at start; if the grid has no land tile it is null.
-            target = GetRandomTilePosition();
+            target = GetFirstLandTile();
             Globals.Instance.InputManager.TileSelectedEvent += HandleTileSelected;
 
             base.Start();
@@ -60,11 +60,11 @@ namespace ClickerFishing.Tutorial
         /// Scans column by column (x outer, y inner) and returns the first land slot, or null when
         /// none exists.
         /// </summary>
-        private Transform GetRandomTilePosition()
+        private Transform GetFirstLandTile()
         {
-            GridSlot[,] arr = Globals.Instance.GridManager.slots;
-            int w = arr.GetLength(0);
-            int h = arr.GetLength(1);
+            GridSlot[,] slots = Globals.Instance.GridManager.slots;
+            int w = slots.GetLength(0);
+            int h = slots.GetLength(1);
 
             // Find first FLAT tile
             GridSlot slot;
@@ -72,7 +72,7 @@ namespace ClickerFishing.Tutorial
             {
                 for (int y = 0; y < h; y++)
                 {
-                    slot = arr[x, y];
+                    slot = slots[x, y];
 
                     if (slot.type == GridManager.SlotType.Land)
                     {
