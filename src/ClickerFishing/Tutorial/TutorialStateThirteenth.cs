@@ -58,9 +58,9 @@ namespace ClickerFishing.Tutorial
         /// </summary>
         public Transform GetStartPos()
         {
-            GridSlot[,] arr = Globals.Instance.GridManager.slots;
-            int w = arr.GetLength(0);
-            int h = arr.GetLength(1);
+            GridSlot[,] slots = Globals.Instance.GridManager.slots;
+            int w = slots.GetLength(0);
+            int h = slots.GetLength(1);
 
             // Find first SWIMMING tile with a contraption
             GridSlot slot;
@@ -68,7 +68,7 @@ namespace ClickerFishing.Tutorial
             {
                 for (int y = 0; y < h; y++)
                 {
-                    slot = arr[x, y];
+                    slot = slots[x, y];
 
                     if (slot.type == GridManager.SlotType.ShallowWater
                         && slot.hasContraption)
