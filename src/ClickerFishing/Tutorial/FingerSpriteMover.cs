@@ -161,9 +161,6 @@ namespace ClickerFishing.Tutorial
 
 		public void PointViewButton(CameraMovement.View currentView, CameraMovement.View targetView)
 		{
-
-			Vector3 pointingPos = Vector3.zero;
-
 			switch (currentView)
 			{
 				case CameraMovement.View.Main:
