@@ -46,10 +46,10 @@ namespace ClickerFishing.Shop
             }
             set
             {
-                var fullness = _goldFishInBowl < value; 
+                var bowlGrew = _goldFishInBowl < value; 
                 _goldFishInBowl = value;
                 Global.Instance.CurrentGameData.shopData.goldFishInBowl = _goldFishInBowl;
-                UIManager.Instance.hud.UpdateGoldFishInBowl(Mathf.RoundToInt(_goldFishInBowl*_goldFishBowlMultiplier), fullness);
+                UIManager.Instance.hud.UpdateGoldFishInBowl(Mathf.RoundToInt(_goldFishInBowl*_goldFishBowlMultiplier), bowlGrew);
             }
         }
 
@@ -304,17 +304,17 @@ namespace ClickerFishing.Shop
         public static void BoostActivation(BoostProduct product)
         {
             timeSkipActive = true;
-            var value = Mathf.FloorToInt(product.duration * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.TimeWaves));
+            var skippedSeconds = Mathf.FloorToInt(product.duration * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.TimeWaves));
             Globals.Instance.FrameworkBindings.Analytics.TimeSkip(product.duration,
                 Global.Instance.CurrentGameData.landsTransformed);
             Globals.Instance.GameManager.AddFish(
                 decimal.Floor(
                 (Globals.Instance.GameManager.DoubleIncome
                       ? Globals.Instance.GameManager.CombinedFishPerSecond / new decimal(2)
-                      : Globals.Instance.GameManager.CombinedFishPerSecond) * value), 2f);
-            Globals.Instance.EventManager.SkipTime(value);
-            Globals.Instance.GridManager.GoldSlotTimer -= value;
-            Globals.Instance.Player.Investing.SkipCycles(value) ;
+                      : Globals.Instance.GameManager.CombinedFishPerSecond) * skippedSeconds), 2f);
+            Globals.Instance.EventManager.SkipTime(skippedSeconds);
+            Globals.Instance.GridManager.GoldSlotTimer -= skippedSeconds;
+            Globals.Instance.Player.Investing.SkipCycles(skippedSeconds) ;
             UIManager.Instance.shopPopup.timeskipHolder.PlayEffect(2f);
         }
 
