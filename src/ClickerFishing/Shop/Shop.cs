@@ -310,7 +310,7 @@ namespace ClickerFishing.Shop
             Globals.Instance.GameManager.AddFish(
                 decimal.Floor(
                 (Globals.Instance.GameManager.DoubleIncome
-                      ? Globals.Instance.GameManager.CombinedFishPerSecond / new decimal(2)
+                      ? Globals.Instance.GameManager.CombinedFishPerSecond / 2m
                       : Globals.Instance.GameManager.CombinedFishPerSecond) * skippedSeconds), 2f);
             Globals.Instance.EventManager.SkipTime(skippedSeconds);
             Globals.Instance.GridManager.GoldSlotTimer -= skippedSeconds;
