@@ -27,9 +27,9 @@ namespace ClickerFishing.UI
 
             // A pooled audio source is taken and activated for each sound; the same close sound
             // plays on open and close.
-            AudioSource button = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
-            button.gameObject.SetActive( true );
-            Globals.Instance.AudioManager.PlayAudio( button, AudioManager.SFXType.ButtonClose );
+            AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
+            source.gameObject.SetActive( true );
+            Globals.Instance.AudioManager.PlayAudio( source, AudioManager.SFXType.ButtonClose );
 
             gameObject.SetActive( true );
         }
@@ -41,9 +41,9 @@ namespace ClickerFishing.UI
 
             base.Close();
 
-            AudioSource button = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
-            button.gameObject.SetActive( true );
-            Globals.Instance.AudioManager.PlayAudio( button, AudioManager.SFXType.ButtonClose );
+            AudioSource source = Globals.Instance.Pools.AudioSourcePool.GetPooledObject();
+            source.gameObject.SetActive( true );
+            Globals.Instance.AudioManager.PlayAudio( source, AudioManager.SFXType.ButtonClose );
 
             gameObject.SetActive( false );
         }
