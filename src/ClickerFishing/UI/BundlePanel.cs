@@ -124,20 +124,20 @@ namespace ClickerFishing.UI
 
             try
             {
-                BundleProduct returnProduct = Shop.Shop.shopConfig.GetBundleProduct(product);
+                BundleProduct bundleProduct = Shop.Shop.shopConfig.GetBundleProduct(product);
 
                 // Assign what the products do
                 title.text = Language.Get("Starter_Bundle_Title");
                 description.text = Language.Get("Starter_Bundle_Description");
                 // Durations are divided by 60 with integer division, e.g. 150 becomes 2, so values
                 // are shown in whole minutes, rounded down.
-                rainDescription.text = Language.GetWithParams("Starter_Bundle_Rain", returnProduct.rainDuration / 60);
+                rainDescription.text = Language.GetWithParams("Starter_Bundle_Rain", bundleProduct.rainDuration / 60);
                 // The key names here do not match the fields they format; the text shown comes
                 // from the key used, not the label name.
-                skipDescription.text = Language.GetWithParams("Starter_Bundle_Fish", returnProduct.boostDuration / 60);
-                goldFishDescription.text = Language.GetWithParams("Starter_Bundle_Skip", returnProduct.currencyAmount);
+                skipDescription.text = Language.GetWithParams("Starter_Bundle_Fish", bundleProduct.boostDuration / 60);
+                goldFishDescription.text = Language.GetWithParams("Starter_Bundle_Skip", bundleProduct.currencyAmount);
 
-                priceText.text = Language.GetWithParams("Starter_Bundle_Button", Globals.Instance.FrameworkBindings.InAppPurchase.GetProductPriceString(returnProduct.productId));
+                priceText.text = Language.GetWithParams("Starter_Bundle_Button", Globals.Instance.FrameworkBindings.InAppPurchase.GetProductPriceString(bundleProduct.productId));
             }
             catch (System.Exception e)
             {
@@ -159,8 +159,8 @@ namespace ClickerFishing.UI
 
         private void PriceUpdateDone()
         {
-            BundleProduct currencyProduct = Shop.Shop.shopConfig.GetBundleProduct(product);
-            priceText.text = Language.GetWithParams("Starter_Bundle_Button", Globals.Instance.FrameworkBindings.InAppPurchase.GetProductPriceString(currencyProduct.productId));
+            BundleProduct bundleProduct = Shop.Shop.shopConfig.GetBundleProduct(product);
+            priceText.text = Language.GetWithParams("Starter_Bundle_Button", Globals.Instance.FrameworkBindings.InAppPurchase.GetProductPriceString(bundleProduct.productId));
 
             // Fade only while active; otherwise hide at once so the overlay is not left visible on
             // the next open.

@@ -52,14 +52,14 @@ namespace ClickerFishing.UI
         {
             title.text = Language.Get(nameKey);
 
-            BundleProduct currencyProduct = Shop.Shop.shopConfig.GetBundleProduct(type);
-            this.priceText.text = Systems.Globals.Instance.FrameworkBindings.InAppPurchase.GetProductPriceString(currencyProduct.productId);
+            BundleProduct bundleProduct = Shop.Shop.shopConfig.GetBundleProduct(type);
+            this.priceText.text = Systems.Globals.Instance.FrameworkBindings.InAppPurchase.GetProductPriceString(bundleProduct.productId);
 
-            this.goldFishText.text = string.Format("<sprite=\"iconsUI\" name=\"goldfish01\">{0}", currencyProduct.currencyAmount);
+            this.goldFishText.text = string.Format("<sprite=\"iconsUI\" name=\"goldfish01\">{0}", bundleProduct.currencyAmount);
             // Integer division by 60 shows whole minutes, e.g. 90 becomes 1.
-            this.content1text.text = Language.GetWithParams(content1Key, currencyProduct.boostDuration / 60);
+            this.content1text.text = Language.GetWithParams(content1Key, bundleProduct.boostDuration / 60);
             // The second line shows the rain duration, the first the boost duration.
-            this.content2text.text = Language.GetWithParams(content2Key, currencyProduct.rainDuration / 60);
+            this.content2text.text = Language.GetWithParams(content2Key, bundleProduct.rainDuration / 60);
 
             this.purchaseText.text = Language.Get("Goldfish_Purchase_Button");
         }
@@ -70,8 +70,8 @@ namespace ClickerFishing.UI
         /// </summary>
         public void RefreshPrice()
         {
-            BundleProduct currencyProduct = Shop.Shop.shopConfig.GetBundleProduct(type);
-            priceText.text = Systems.Globals.Instance.FrameworkBindings.InAppPurchase.GetProductPriceString(currencyProduct.productId);
+            BundleProduct bundleProduct = Shop.Shop.shopConfig.GetBundleProduct(type);
+            priceText.text = Systems.Globals.Instance.FrameworkBindings.InAppPurchase.GetProductPriceString(bundleProduct.productId);
         }
 
         // Public
