@@ -183,16 +183,16 @@ namespace ClickerFishing.UI
 
         public void BuyButtonPressed()
         {
-            Shop.Shop.PurchaseBundle(product, new System.Action<bool>(Callback));
+            Shop.Shop.PurchaseBundle(product, Callback);
         }
 
         /// <summary>
         /// Only a successful purchase closes the panel; on failure it stays open so the player can
         /// retry.
         /// </summary>
-        public void Callback(bool value)
+        public void Callback(bool success)
         {
-            if (value == true)
+            if (success == true)
             {
                 Close();
             }

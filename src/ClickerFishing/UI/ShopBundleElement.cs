@@ -77,7 +77,7 @@ namespace ClickerFishing.UI
         // Public
         public void PurchasePressed()
         {
-            Shop.Shop.PurchaseBundle(type, new System.Action<bool>(Callback));
+            Shop.Shop.PurchaseBundle(type, Callback);
         }
 
         private void Callback(bool success)
