@@ -78,17 +78,17 @@ namespace ClickerFishing.UI
 				// The float cast rounds the duration down to whole seconds; a 4h skip gives 14400.
 				int seconds = Mathf.FloorToInt((float)this.boostProduct.duration);
 				// Only hours above one take the plural key; 3600 s gives 1 and the singular form.
-				var tm = seconds / 60 / 60 > 1 ? "Time_Skip_Time_Hours" : "Time_Skip_Time_Hour";
+				var key = seconds / 60 / 60 > 1 ? "Time_Skip_Time_Hours" : "Time_Skip_Time_Hour";
 				
 				if(Globals.Instance.Player.PerkManager.GetPlayerPerkByType(PerkBase.PerkType.TimeWaves).CurrentLevel > 0)
 				{
 					// The bracketed extra is the bonus time from the TimeWaves perk, seconds *
 					// multiplier - seconds; 14400 s at x1.5 shows 7200 s more.
-					this.duration.text = Language.GetWithParams(tm, seconds / 60 / 60)
+					this.duration.text = Language.GetWithParams(key, seconds / 60 / 60)
 					+ "\n(+" + NumberFormatter.FormatTimeLeft(seconds * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.TimeWaves) - seconds, 2) + ")";
 				}
 				else{
-					this.duration.text = Language.GetWithParams(tm, seconds / 60 / 60);;
+					this.duration.text = Language.GetWithParams(key, seconds / 60 / 60);;
 				}
 				
 				try 
@@ -126,15 +126,15 @@ namespace ClickerFishing.UI
 			if (this.timer <= 0)
 			{
 				int seconds = Mathf.FloorToInt((float)this.boostProduct.duration);
-				var tm = seconds / 60 / 60 > 1 ? "Time_Skip_Time_Hours" : "Time_Skip_Time_Hour";
+				var key = seconds / 60 / 60 > 1 ? "Time_Skip_Time_Hours" : "Time_Skip_Time_Hour";
 				
 				if(Globals.Instance.Player.PerkManager.GetPlayerPerkByType(PerkBase.PerkType.TimeWaves).CurrentLevel > 0)
 				{
-					this.duration.text = Language.GetWithParams(tm, seconds / 60 / 60)
+					this.duration.text = Language.GetWithParams(key, seconds / 60 / 60)
 					+ "\n(+" + NumberFormatter.FormatTimeLeft(seconds * Globals.Instance.Player.PerkManager.GetMultiplier(PerkBase.PerkType.TimeWaves) - seconds, 2) + ")";
 				}
 				else{
-					this.duration.text = Language.GetWithParams(tm, seconds / 60 / 60);;
+					this.duration.text = Language.GetWithParams(key, seconds / 60 / 60);;
 				}
 				
 				try 
