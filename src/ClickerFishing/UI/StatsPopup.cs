@@ -155,15 +155,15 @@ namespace ClickerFishing.UI
         {
 			float filled = 0;
             //Perks fill
-			int perksBought = Globals.Instance.Player.PerkManager.GetPerkTotalAdBonusCount();
-			int perksBought2 = Globals.Instance.Player.PerkManager.GetPerkTotalChestBonusCount();
-			int uniqueFishGolden = Globals.Instance.UniqueFishManager.GetTotalUniqueFishCount();
+			int adBonusCount = Globals.Instance.Player.PerkManager.GetPerkTotalAdBonusCount();
+			int chestBonusCount = Globals.Instance.Player.PerkManager.GetPerkTotalChestBonusCount();
+			int uniqueFishCaught = Globals.Instance.UniqueFishManager.GetTotalUniqueFishCount();
 			int bossesCaught = Globals.Instance.EventManager.GetTotalBossesCaught();
 			// 576 ad bonuses alone would give 1.0; each adds about 0.17%.
-			filled += perksBought * 0.0017361111f; //1/576
-			filled += perksBought2 * 0.0023148148f; //1/432
+			filled += adBonusCount * 0.0017361111f; //1/576
+			filled += chestBonusCount * 0.0023148148f; //1/432
 			// Unique fish and bosses share the 1/48 weight, so 24 of each together fill the bar.
-			filled += uniqueFishGolden * 0.020833334f; //1/48
+			filled += uniqueFishCaught * 0.020833334f; //1/48
 			filled += bossesCaught * 0.020833334f; //1/48
 			// The sum is not clamped; Image.fillAmount clamps the bar, but the percentage text can
 			// exceed 100%.
