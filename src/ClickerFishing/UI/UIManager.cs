@@ -247,14 +247,14 @@ namespace ClickerFishing.UI
         {
             // On touch devices Unity reports the latest touch as the mouse position.
             Vector3 mousePos = Input.mousePosition;
-            Vector3 screenPos = Camera.main.ScreenToWorldPoint(mousePos);
+            Vector3 worldPos = Camera.main.ScreenToWorldPoint(mousePos);
 
             // z is forced to 0 so the text sits on the world plane, not at the camera's near
             // plane.
-            screenPos.z = 0;
+            worldPos.z = 0;
 
             FloatingText pooledFloatingText = Globals.Instance.Pools.FloatingTextPool.GetPooledObject();
-            pooledFloatingText.Activate(screenPos);
+            pooledFloatingText.Activate(worldPos);
 
             TextMeshProUGUI tmp = pooledFloatingText.GetComponent<TextMeshProUGUI>();
             tmp.text = "+" + Systems.NumberFormatter.FormatNumber(fishPerTap);
