@@ -3,7 +3,7 @@ using UnityEngine;
 namespace ClickerFishing
 {
     /// <summary>
-    /// This class lives in CurrencyItem.cs but is the big-catch player state.
+    /// The big-catch player state.
     /// </summary>
     public class BigFishState : State
     {

@@ -318,7 +318,7 @@ namespace ClickerFishing
             catch (System.OverflowException e)
             {
                 Debug.LogWarning("GameManager: " + e.Message);
-                ToolFishPerSecond = decimal.MaxValue; // decimal max value
+                ToolFishPerSecond = decimal.MaxValue;
             }
 
             try
@@ -334,7 +334,7 @@ namespace ClickerFishing
             catch (System.OverflowException e)
             {
                 Debug.LogWarning("GameManager: " + e.Message);
-                FishPerTap = decimal.MaxValue; // decimal max value
+                FishPerTap = decimal.MaxValue;
             }
             
             try
@@ -344,7 +344,7 @@ namespace ClickerFishing
             catch (System.OverflowException e)
             {
                 Debug.LogWarning("GameManager: " + e.Message);
-                AutorodFishPerSecond = decimal.MaxValue; // decimal max value
+                AutorodFishPerSecond = decimal.MaxValue;
             }
 
             try
@@ -355,7 +355,7 @@ namespace ClickerFishing
             catch (System.OverflowException e)
             {
                 Debug.LogWarning("GameManager: " + e.Message);
-                CombinedFishPerSecond = decimal.MaxValue; // decimal max value
+                CombinedFishPerSecond = decimal.MaxValue;
             }
 
             // The HUD pulses only on a real change: green when the value rises and orange when it
@@ -423,7 +423,7 @@ namespace ClickerFishing
             catch (System.OverflowException e)
             {
                 Debug.LogWarning("GameManager: " + e.Message);
-                targetAmount = decimal.MaxValue; // decimal max value
+                targetAmount = decimal.MaxValue;
             }
             while (fish < targetAmount && distCovered < duration)
             {
@@ -457,7 +457,7 @@ namespace ClickerFishing
                     catch (System.OverflowException e)
                     {
                         Debug.LogWarning("GameManager: " + e.Message);
-                        fish = decimal.MaxValue; // decimal max value
+                        fish = decimal.MaxValue;
                     }
                     amountLeft -= amountToAdd;
                 }
@@ -470,7 +470,7 @@ namespace ClickerFishing
                     catch (System.OverflowException e)
                     {
                         Debug.LogWarning("GameManager: " + e.Message);
-                        fish = decimal.MaxValue; // decimal max value
+                        fish = decimal.MaxValue;
                     }
                     leftOverDecimals += fractionToAdd - fractionToAdd;
                     amountLeft -= fractionToAdd;
@@ -484,7 +484,7 @@ namespace ClickerFishing
             catch (System.OverflowException e)
             {
                 Debug.LogWarning("GameManager: " + e.Message);
-                fish = decimal.MaxValue; // decimal max value
+                fish = decimal.MaxValue;
             }
         }
 
