@@ -68,7 +68,7 @@ namespace ClickerFishing {
 			// Each unlocked track takes a third of the current catch, so with all three unlocked
 			// the whole catch is staked; with 300 fish and two tracks, 200 are taken and 100 stay.
 			decimal initialFishCount =
-				Globals.Instance.GameManager.GetFishCollected() / new decimal(3);
+				Globals.Instance.GameManager.GetFishCollected() / 3m;
 			decimal requiredFishCount = decimal.Zero;
 
 			nextCycleTimer = currentCycleDuration;
@@ -283,7 +283,7 @@ namespace ClickerFishing {
 			// 100 gives 50.
 			if (GetTotalValue() != decimal.Zero && initialInvestment != decimal.Zero) {
 				try {
-					percentChange = (float) ((GetTotalValue() / initialInvestment - decimal.One) * new decimal(100));
+					percentChange = (float) ((GetTotalValue() / initialInvestment - decimal.One) * 100m);
 				}
 				catch (DivideByZeroException e) {
 					percentChange = 0;

@@ -89,7 +89,7 @@ namespace ClickerFishing {
 			float percentChange = 0f;
 			try {
 				// Throws DivideByZeroException when the stake is 0; that case reports 0 percent.
-				percentChange = (float) ((currentValue / initialValue - decimal.One) * new decimal(100));
+				percentChange = (float) ((currentValue / initialValue - decimal.One) * 100m);
 			}
 			catch (DivideByZeroException e) {
 				Debug.LogError(e.Message);
