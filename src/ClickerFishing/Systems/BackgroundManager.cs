@@ -119,7 +119,7 @@ namespace ClickerFishing.Systems
                 TimeSpan timeSpan = DateTime.Now - _dateTimeWhenPaused;
                 if (timeSpan.TotalSeconds > 5f)
                 {
-                    decimal fishGained = new decimal(0f);
+                    decimal fishGained = 0m;
                     try
                     {
                         fishGained = TimePassedChecker.CalculateIdleFishGains(timeSpan);

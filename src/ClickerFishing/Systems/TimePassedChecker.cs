@@ -172,12 +172,12 @@ namespace ClickerFishing.Systems
 						// The first hour is paid in full and only the extra time is scaled.
 						// Example: 2 hours gives percentTime 2, so the second hour is multiplied
 						// by 1 / 2^0.75, about 0.59.
-						decimal fishPart1 = decimal.Round(Globals.Instance.GameManager.CombinedFishPerSecond * (new decimal(3600)));
-						decimal fishPart2 = decimal.Round(Globals.Instance.GameManager.CombinedFishPerSecond * ((decimal)timeSpan.TotalSeconds - (new decimal(3600))));
+						decimal firstHourFish = decimal.Round(Globals.Instance.GameManager.CombinedFishPerSecond * 3600m);
+						decimal laterFish = decimal.Round(Globals.Instance.GameManager.CombinedFishPerSecond * ((decimal)timeSpan.TotalSeconds - 3600m));
 
 						float percentTime = (float)timeSpan.TotalSeconds / 3600f;
-						fishPart2 *= (decimal)(1 / Mathf.Pow(percentTime, 0.75f));
-						return fishPart1 + fishPart2;
+						laterFish *= (decimal)(1 / Mathf.Pow(percentTime, 0.75f));
+						return firstHourFish + laterFish;
 					}
 					else
 					{
